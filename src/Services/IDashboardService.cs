@@ -1,0 +1,10 @@
+namespace Obdatix.App.Services;
+
+/// <summary>Données du tableau de bord.</summary>
+public interface IDashboardService
+{
+    /// <summary>
+    /// Loads all dashboard data in one call.
+    /// </summary>
+    Task<DashboardData> ChargerAsync();
+}

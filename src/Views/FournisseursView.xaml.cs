@@ -1,0 +1,22 @@
+using System.Windows.Controls;
+
+namespace Obdatix.App.Views;
+
+public partial class FournisseursView : UserControl
+{
+    public FournisseursView()
+    {
+        InitializeComponent();
+        DataContextChanged += OnDataContextChanged;
+    }
+
+    private void OnDataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+    {
+        if (e.NewValue is ViewModels.FournisseursViewModel vm)
+        {
+            // The debt column shows only when the view model reports the owner role, and this is
+            // evaluated each time the data context changes.
+            ColonneDette.Visibility = vm.EstPatron ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+        }
+    }
+}

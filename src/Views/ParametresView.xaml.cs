@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Controls;
+using Obdatix.App.ViewModels;
+
+namespace Obdatix.App.Views;
+
+public partial class ParametresView : UserControl
+{
+    public ParametresView()
+    {
+        InitializeComponent();
+    }
+
+    private async void OnAjouterEmploye(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is not ParametresViewModel vm)
+        {
+            return;
+        }
+
+        // The password is taken from the PasswordBox directly because it cannot be bound.
+        await vm.AjouterEmployeAsync(NouvelEmployeMdp.Password);
+        // The box is cleared once the call returns, so the typed password does not stay on screen.
+        NouvelEmployeMdp.Password = string.Empty;
+    }
+
+    private async void OnReinitialiserEmploye(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is not ParametresViewModel vm)
+        {
+            return;
+        }
+
+        await vm.ReinitialiserEmployeAsync(ReinitEmployeMdp.Password);
+        ReinitEmployeMdp.Password = string.Empty;
+    }
+}
