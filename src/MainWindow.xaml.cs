@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Obdatix.App.ViewModels;
-using Wpf.Ui.Appearance;
 
 namespace Obdatix.App;
 

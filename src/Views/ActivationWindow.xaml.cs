@@ -1,6 +1,5 @@
 using System.Windows;
 using Obdatix.App.ViewModels;
-using Wpf.Ui.Appearance;
 
 namespace Obdatix.App.Views;
 

@@ -1,0 +1,6 @@
+namespace Obdatix.App.Services;
+
+/// <summary>État de la liste des premiers pas.</summary>
+public class EtatPremiersPas
+{
+}
