@@ -21,11 +21,23 @@ public static class Lang
 
     private static readonly Dictionary<string, string> Fr = new()
     {
+        ["Lic_Valide"] = "Licence valide.",
+        ["Lic_Malformee"] = "Clé de licence illisible.",
+        ["Lic_AutreMachine"] = "Cette clé de licence est liée à une autre machine.",
+        ["Lic_Expiree"] = "Cette clé de licence a expiré.",
+        ["Lic_Signature"] = "La signature de la clé de licence n'est pas valide.",
+        ["Maj_HashInvalide"] = "Le fichier téléchargé est altéré (empreinte SHA-256 différente).",
         // fin des textes français
     };
 
     private static readonly Dictionary<string, string> Ar = new()
     {
+        ["Lic_Valide"] = "الترخيص صالح.",
+        ["Lic_Malformee"] = "مفتاح الترخيص غير مقروء.",
+        ["Lic_AutreMachine"] = "مفتاح الترخيص هذا مرتبط بجهاز آخر.",
+        ["Lic_Expiree"] = "انتهت صلاحية مفتاح الترخيص هذا.",
+        ["Lic_Signature"] = "توقيع مفتاح الترخيص غير صالح.",
+        ["Maj_HashInvalide"] = "الملف الذي تم تنزيله معطوب (بصمة SHA-256 مختلفة).",
         // fin des textes arabes
     };
 }
