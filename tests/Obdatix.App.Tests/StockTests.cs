@@ -101,8 +101,7 @@ public class StockTests
             await db.Rouleaux.Where(r => r.CodeRouleau == "VEL2").ExecuteUpdateAsync(s => s.SetProperty(r => r.Statut, StatutRouleau.Reserve));
         }
         var dispo = await Stock.GetRouleauxDisponiblesParReferenceAsync(balle.ReferenceId);
-        Assert.Equal(["VEL3", "VEL4"], dispo.Select(r => r.CodeRouleau).Order());
-        Assert.Equal(("Rouge", 20.0), (dispo.Single(r => r.CodeRouleau == "VEL3").CouleurNom, dispo.Single(r => r.CodeRouleau == "VEL3").Longueur));
+        Assert.Equal(["VEL3 Rouge 20", "VEL4 Bleu 100"], dispo.Select(r => $"{r.CodeRouleau} {r.CouleurNom} {r.Longueur}").Order());
     }
 
     [Fact]
