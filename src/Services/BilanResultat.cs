@@ -27,4 +27,8 @@ public class BilanResultat
     public decimal CreancesEnCours { get; init; }
     public decimal DettesEnCours { get; init; }
     public decimal ValeurStock { get; init; }
+
+    /// <summary>Signe d'un chiffre pour l'affichage : Positif, Negatif ou Normal à zéro.</summary>
+    public static EtatChamp EtatDe(decimal valeur)
+        => valeur > 0 ? EtatChamp.Positif : valeur < 0 ? EtatChamp.Negatif : EtatChamp.Normal;
 }

@@ -3,4 +3,15 @@ namespace Obdatix.App.Services;
 /// <summary>État de la liste des premiers pas.</summary>
 public class EtatPremiersPas
 {
+    /// <summary>Une étape par CibleChecklist, dans l'ordre de l'énumération.</summary>
+    public List<EtapePremiersPas> Etapes { get; init; } = [];
+    public bool ToutFait => Etapes.All(e => e.Fait);
+}
+
+/// <summary>Une étape de mise en route.</summary>
+public class EtapePremiersPas
+{
+    public CibleChecklist Cible { get; init; }
+    public string Libelle { get; init; } = string.Empty;
+    public bool Fait { get; init; }
 }
