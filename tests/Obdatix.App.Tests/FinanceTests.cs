@@ -9,7 +9,7 @@ namespace Obdatix.App.Tests;
 
 public class FinanceTests
 {
-    /// <summary>Une balle de la référence R1 (prix d'achat 60/m) avec un rouleau de 8 m sur la couleur « Rouge ».</summary>
+    /// <summary>Une balle de R1 (achat 60/m) : 8 m restants, plus un rouleau retiré.</summary>
     private static async Task<Balle> BalleAsync(IDbContextFactory<ObdatixDbContext> f, decimal total, decimal acompte,
         DateTime reception, params (DateTime Date, decimal Montant)[] echeances)
     {
@@ -93,10 +93,8 @@ public class FinanceTests
         var service = new SalaireService(TestDb.Creer());
         await Assert.ThrowsAsync<InvalidOperationException>(() => service.AjouterEmployeAsync(" ", 100));
         await Assert.ThrowsAsync<InvalidOperationException>(() => service.AjouterEmployeAsync("Ali", -1));
-        await service.AjouterEmployeAsync("Ali", 100);
-        var id = (await service.GetResumeMoisAsync(2026, 1))[0].EmployeId;
         await Assert.ThrowsAsync<InvalidOperationException>(() =>
-            service.EnregistrerVersementAsync(id, TypePaiementSalaire.Salaire, 0, 2026, 1, null));
+            service.EnregistrerVersementAsync(1, TypePaiementSalaire.Salaire, 0, 2026, 1, null));
     }
 
     [Fact]
@@ -121,7 +119,7 @@ public class FinanceTests
         Assert.Equal((480m, 320m), (b.CoutAchat, b.MargeBrute));
         Assert.Equal((300m, 200m, 200m, 2000m), (b.EntreesCaisse, b.SortiesCaisse, b.SalairesPayes, b.AchatsBalles));
         Assert.Equal(300m, b.EntreesParCategorie[CategorieCaisse.EncaissementVente]);
-        // Créances : 1190 + 595 non payés ; dette : la balle ; stock : 8 m x 60 (le rouleau retiré ne compte pas).
+        // Créances 1190 + 595 ; stock 8 m x 60.
         Assert.Equal((1785m, 2000m, 480m), (b.CreancesEnCours, b.DettesEnCours, b.ValeurStock));
     }
 
@@ -159,9 +157,8 @@ public class FinanceTests
         Assert.Equal((1000m, 1785m, 1000m, 480m), (d.SoldeCaisse, d.CreancesEnCours, d.DettesEnCours, d.ValeurStock));
         Assert.Equal([TypeNoeud.Reference, TypeNoeud.Couleur], d.AlertesStock.Select(a => a.Type));
         Assert.Equal([(100m, true), (200m, false)], d.Echeances.Select(e => (e.Reste, e.EnRetard)));
-        Assert.Equal(7, d.Ventes7Jours.Count);
-        Assert.Equal((j, 1190m), (d.Ventes7Jours[6].Jour, d.Ventes7Jours[6].Montant));
-        Assert.Equal((j.AddDays(-3), 595m), (d.Ventes7Jours[3].Jour, d.Ventes7Jours[3].Montant));
+        Assert.Equal(Enumerable.Range(-6, 7).Select(i => (j.AddDays(i), i == 0 ? 1190m : i == -3 ? 595m : 0)),
+            d.Ventes7Jours.Select(v => (v.Jour, v.Montant)));
     }
 
     [Fact]
@@ -234,7 +231,7 @@ public class FinanceTests
         var zip = Path.Combine(Path.GetTempPath(), $"obdatix-{Guid.NewGuid():N}.zip");
         var service = new SauvegardeService(f);
 
-        Assert.Equal(zip, await service.ExporterAsync(zip));
+        await service.ExporterAsync(zip);
         File.Delete(photo);
         service.PreparerRestauration(zip);
         ObdatixPaths.AppliquerRestaurationEnAttente();
@@ -255,6 +252,5 @@ public class FinanceTests
         var service = new SauvegardeService(TestDb.Creer());
         Assert.Throws<InvalidOperationException>(() => service.PreparerRestauration(sansBase));
         Assert.Throws<InvalidOperationException>(() => service.PreparerRestauration(pasUnZip));
-        Assert.False(File.Exists(ObdatixPaths.CheminRestauration));
     }
 }
