@@ -17,6 +17,7 @@ public class DocumentService : IDocumentService
 
     private async Task<DocumentPdf> CommencerAsync(string titre) => new(await _parametres.GetAsync(), titre);
 
+    /// <summary>Chaque génération écrit un nouveau fichier : un document encore ouvert dans une visionneuse ne bloque pas la suivante.</summary>
     private static string Horodatage => DateTime.Now.ToString("yyyyMMdd_HHmmss");
 
     /// <summary>Facture (vente en gros) ou bon de vente (détail). Demande les lignes, le client et les paiements chargés.</summary>
@@ -38,7 +39,7 @@ public class DocumentService : IDocumentService
         doc.Ligne(Lang.Get("Doc_Paye"), Montant(vente.MontantPaye));
         doc.Ligne(Lang.Get("Doc_Reste"), Montant(vente.MontantTTC - vente.MontantPaye));
         if (!string.IsNullOrWhiteSpace(vente.Note)) doc.Ligne(Lang.Get("Doc_Note"), vente.Note);
-        return doc.Enregistrer($"{titre}_{vente.Numero}.pdf");
+        return doc.Enregistrer($"{titre}_{vente.Numero}_{Horodatage}.pdf");
     }
 
     /// <summary>Bon de réception d'une balle. Demande fournisseur, référence, gammes, couleurs, rouleaux et échéances chargés.</summary>
@@ -66,7 +67,7 @@ public class DocumentService : IDocumentService
                 balle.Echeances.OrderBy(e => e.DateEcheance).Select(e => new[] { Date(e.DateEcheance), Montant(e.MontantPrevu), Montant(e.MontantPaye) }));
         }
         if (!string.IsNullOrWhiteSpace(balle.Note)) doc.Ligne(Lang.Get("Doc_Note"), balle.Note);
-        return doc.Enregistrer($"{Lang.Get("Doc_Reception")}_{balle.CodeBalle}.pdf");
+        return doc.Enregistrer($"{Lang.Get("Doc_Reception")}_{balle.CodeBalle}_{Horodatage}.pdf");
     }
 
     public async Task<string> GenererReleveClientAsync(ReleveClient releve)
@@ -144,7 +145,7 @@ public class DocumentService : IDocumentService
         doc.Espace();
         foreach (var (libelle, valeur) in Lignes(bilan))
             doc.Ligne(libelle, valeur is decimal m ? Montant(m) : valeur.ToString()!);
-        return doc.Enregistrer($"{Lang.Get("Doc_Bilan")}_{bilan.Debut:yyyyMMdd}_{bilan.Fin:yyyyMMdd}.pdf");
+        return doc.Enregistrer($"{Lang.Get("Doc_Bilan")}_{bilan.Debut:yyyyMMdd}_{bilan.Fin:yyyyMMdd}_{Horodatage}.pdf");
     }
 
     public async Task<string> GenererBilanExcelAsync(BilanResultat bilan)
@@ -168,7 +169,7 @@ public class DocumentService : IDocumentService
             else cellule.Value = (int)valeur;
         }
         feuille.Columns().AdjustToContents();
-        var chemin = CheminDocument($"{Lang.Get("Doc_Bilan")}_{bilan.Debut:yyyyMMdd}_{bilan.Fin:yyyyMMdd}.xlsx");
+        var chemin = CheminDocument($"{Lang.Get("Doc_Bilan")}_{bilan.Debut:yyyyMMdd}_{bilan.Fin:yyyyMMdd}_{Horodatage}.xlsx");
         await Task.Run(() => classeur.SaveAs(chemin));
         return chemin;
     }
