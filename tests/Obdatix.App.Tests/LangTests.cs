@@ -20,7 +20,7 @@ public class LangTests
             .Where(f => !f.Contains($"{Path.DirectorySeparatorChar}bin{Path.DirectorySeparatorChar}")
                         && !f.Contains($"{Path.DirectorySeparatorChar}obj{Path.DirectorySeparatorChar}"))
             .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"Lang\.Get\(([^()]*)\)"))
-            .SelectMany(m => Regex.Matches(m.Groups[1].Value, "\"([^\"]+)\"(?!\\s*\\+)").Select(c => c.Groups[1].Value))
+            .SelectMany(m => Regex.Matches(m.Groups[1].Value, "\"([^\"{]+)\"(?!\\s*\\+)").Select(c => c.Groups[1].Value))
             .Distinct().ToList();
         Assert.True(cles.Count >= 68);
         try
