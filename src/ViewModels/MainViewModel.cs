@@ -142,7 +142,9 @@ public partial class MainViewModel : ObservableObject
     /// <summary>
     /// Relit les chiffres : alertes de stock du tableau de bord, crédits clients en retard ; pour le
     /// patron, échéances fournisseurs en retard et jour de paie ; pendant l'essai, les jours restants.
+    /// Relancée à chaque ouverture de la liste.
     /// </summary>
+    [RelayCommand]
     public async Task ChargerNotificationsAsync()
     {
         var donnees = await _dashboard.ChargerAsync();
