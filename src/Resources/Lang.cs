@@ -231,6 +231,14 @@ public static class Lang
         ["Impr_AucuneImprimante"] = "Aucune imprimante de ticket n'est choisie : choisissez-la dans les paramètres.",
         ["Impr_Echec"] = "L'imprimante n'a pas accepté le ticket :",
         ["Impr_Test"] = "Test d'impression",
+        ["Commun_Enregistre"] = "Enregistré.",
+        ["Commun_Selection"] = "Sélectionnez une ligne.",
+        ["Tiers_NomRequis"] = "Le nom est obligatoire.",
+        ["Tiers_TelephoneInvalide"] = "Numéro de téléphone invalide.",
+        ["Param_LangueAuDemarrage"] = "La langue sera appliquée au prochain démarrage.",
+        ["Param_SauvegardeFaite"] = "Sauvegarde enregistrée : {0}",
+        ["Param_RestaurationAuDemarrage"] = "La sauvegarde sera restaurée au prochain démarrage.",
+        ["Param_ReinitFaite"] = "Les données ont été remises à zéro.",
         // fin des textes français
     };
 
@@ -446,6 +454,14 @@ public static class Lang
         ["Impr_AucuneImprimante"] = "لم يتم اختيار طابعة التذاكر: اخترها في الإعدادات.",
         ["Impr_Echec"] = "لم تقبل الطابعة التذكرة:",
         ["Impr_Test"] = "تجربة الطباعة",
+        ["Commun_Enregistre"] = "تم الحفظ.",
+        ["Commun_Selection"] = "اختر سطرا.",
+        ["Tiers_NomRequis"] = "الاسم إلزامي.",
+        ["Tiers_TelephoneInvalide"] = "رقم الهاتف غير صالح.",
+        ["Param_LangueAuDemarrage"] = "ستطبق اللغة عند التشغيل القادم.",
+        ["Param_SauvegardeFaite"] = "تم حفظ النسخة الاحتياطية: {0}",
+        ["Param_RestaurationAuDemarrage"] = "ستتم استعادة النسخة الاحتياطية عند التشغيل القادم.",
+        ["Param_ReinitFaite"] = "تمت إعادة تعيين البيانات.",
         // fin des textes arabes
     };
 }

@@ -34,4 +34,17 @@ public partial class ParametresView : UserControl
         await vm.ReinitialiserEmployeAsync(ReinitEmployeMdp.Password);
         ReinitEmployeMdp.Password = string.Empty;
     }
+
+    /// <summary>Les boîtes de choix de fichier restent ici ; le chemin choisi passe au view model.</summary>
+    private async void OnExporter(object sender, RoutedEventArgs e)
+    {
+        var dialogue = new Microsoft.Win32.SaveFileDialog { Filter = "ZIP|*.zip", FileName = $"obdatix-{DateTime.Now:yyyyMMdd}.zip" };
+        if (DataContext is ParametresViewModel vm && dialogue.ShowDialog() == true) await vm.ExporterAsync(dialogue.FileName);
+    }
+
+    private void OnRestaurer(object sender, RoutedEventArgs e)
+    {
+        var dialogue = new Microsoft.Win32.OpenFileDialog { Filter = "ZIP|*.zip" };
+        if (DataContext is ParametresViewModel vm && dialogue.ShowDialog() == true) vm.Restaurer(dialogue.FileName);
+    }
 }
