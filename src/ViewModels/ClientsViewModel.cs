@@ -29,7 +29,7 @@ public partial class ClientsViewModel(IClientService clients, ICreanceService cr
     };
 
     [RelayCommand]
-    private void Nouveau() => Selection = null;
+    private void Nouveau() => (Selection, Edition) = (null, new());
 
     [RelayCommand]
     private async Task EnregistrerAsync()

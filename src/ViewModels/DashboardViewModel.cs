@@ -15,9 +15,9 @@ public partial class DashboardViewModel(IDashboardService dashboard, IPremiersPa
     {
         var d = await dashboard.ChargerAsync();
         var max = d.Ventes7Jours.Select(v => v.Montant).DefaultIfEmpty().Max();
-        // La plus haute barre fait 120 px ; sans vente, toutes restent à plat.
-        Barres = d.Ventes7Jours.Select(v => new BarreJour(v.Jour.ToString("ddd dd"), v.Montant,
-            max > 0 ? (double)(v.Montant / max) * 120 : 0)).ToList();
+        // La plus haute barre fait 120 px ; un jour sans vente (ou de retours seulement) reste à plat.
+        Barres = d.Ventes7Jours.Select(v => new BarreJour(v.Jour.ToString("ddd dd"),
+            max > 0 ? (double)(Math.Max(0, v.Montant) / max) * 120 : 0)).ToList();
         Donnees = d;
         PremiersPas = await premiersPas.EvaluerAsync();
         ChecklistVisible = !premiersPas.EstMasquee && !PremiersPas.ToutFait;
@@ -34,4 +34,4 @@ public partial class DashboardViewModel(IDashboardService dashboard, IPremiersPa
 }
 
 /// <summary>Une barre du graphique des ventes des sept derniers jours.</summary>
-public record BarreJour(string Jour, decimal Montant, double Hauteur);
+public record BarreJour(string Jour, double Hauteur);

@@ -22,7 +22,7 @@ public partial class DettesViewModel(IDetteService dettes, IDocumentService docu
 
     partial void OnSelectionChanged(DetteBalle? value)
     {
-        if (value is not null) Montant = value.ProchaineEcheanceMontant ?? value.Reste;
+        if (value is not null) Montant = value.Reste;
     }
 
     [RelayCommand]

@@ -29,7 +29,7 @@ public partial class FournisseursViewModel(IFournisseurService fournisseurs, IAu
     };
 
     [RelayCommand]
-    private void Nouveau() => Selection = null;
+    private void Nouveau() => (Selection, Edition) = (null, new());
 
     [RelayCommand]
     private async Task EnregistrerAsync()
