@@ -253,6 +253,14 @@ public static class Lang
         ["Notif_Essai"] = "Période d'essai",
         ["Notif_EssaiDetail"] = "{0} jour(s) d'essai restant(s)",
         ["Notif_Maj"] = "Mise à jour disponible",
+        ["Commun_Enregistre"] = "Enregistré.",
+        ["Commun_Selection"] = "Sélectionnez une ligne.",
+        ["Tiers_NomRequis"] = "Le nom est obligatoire.",
+        ["Tiers_TelephoneInvalide"] = "Numéro de téléphone invalide.",
+        ["Param_LangueAuDemarrage"] = "La langue sera appliquée au prochain démarrage.",
+        ["Param_SauvegardeFaite"] = "Sauvegarde enregistrée : {0}",
+        ["Param_RestaurationAuDemarrage"] = "La sauvegarde sera restaurée au prochain démarrage.",
+        ["Param_ReinitFaite"] = "Les données ont été remises à zéro.",
         // fin des textes français
     };
 
@@ -490,6 +498,14 @@ public static class Lang
         ["Notif_Essai"] = "الفترة التجريبية",
         ["Notif_EssaiDetail"] = "{0} يوم متبقٍ من الفترة التجريبية",
         ["Notif_Maj"] = "تحديث متوفر",
+        ["Commun_Enregistre"] = "تم الحفظ.",
+        ["Commun_Selection"] = "اختر سطرا.",
+        ["Tiers_NomRequis"] = "الاسم إلزامي.",
+        ["Tiers_TelephoneInvalide"] = "رقم الهاتف غير صالح.",
+        ["Param_LangueAuDemarrage"] = "ستطبق اللغة عند التشغيل القادم.",
+        ["Param_SauvegardeFaite"] = "تم حفظ النسخة الاحتياطية: {0}",
+        ["Param_RestaurationAuDemarrage"] = "ستتم استعادة النسخة الاحتياطية عند التشغيل القادم.",
+        ["Param_ReinitFaite"] = "تمت إعادة تعيين البيانات.",
         // fin des textes arabes
     };
 }
