@@ -9,6 +9,7 @@ using Obdatix.App.Resources;
 using Obdatix.App.Services;
 using Obdatix.App.ViewModels;
 using Obdatix.App.Views;
+using Obdatix.Cloud.Contracts;
 using Wpf.Ui.Controls;
 
 namespace Obdatix.App;
@@ -28,8 +29,7 @@ public partial class App : Application
     {
         var s = new ServiceCollection();
         s.AddDbContextFactory<ObdatixDbContext>(o => o.UseSqlite($"Data Source={ObdatixPaths.CheminBase}"));
-        s.AddSingleton(new HttpClient { BaseAddress = new Uri(
-            Environment.GetEnvironmentVariable("OBDATIX_CLOUD_URL") ?? "http://127.0.0.1:5080/") });
+        s.AddSingleton(new HttpClient { BaseAddress = CloudAdresse.Base });
 
         s.AddSingleton<IAuthService, AuthService>();
         s.AddSingleton<IParametresService, ParametresService>();
@@ -56,7 +56,8 @@ public partial class App : Application
         s.AddSingleton<IEssaiCloudClient, EssaiCloudClient>();
         s.AddSingleton<ISyncService, SyncService>();
         s.AddSingleton<IPaiementCloudClient, PaiementCloudClient>();
-        s.AddSingleton<IMiseAJourService, MiseAJourService>();
+        s.AddSingleton<IMiseAJourService>(sp => new MiseAJourService(sp.GetRequiredService<HttpClient>(),
+            () => Current.Dispatcher.Invoke(Current.Shutdown)));
         s.AddSingleton<IDocumentService, DocumentService>();
         s.AddSingleton<IImpressionService, ImpressionService>();
         s.AddSingleton<IDialogService, DialogService>();
@@ -91,8 +92,11 @@ public partial class App : Application
             Shutdown();
             return;
         }
-        if (!UiSettingsStore.Courant.OnboardingFait)
-            await Get<IDialogService>().OuvrirOnboardingAsync();
+        if (!UiSettingsStore.Courant.OnboardingFait && !await Get<IDialogService>().OuvrirOnboardingAsync())
+        {
+            Shutdown();
+            return;
+        }
         await OuvrirFenetrePrincipaleAsync();
         Get<ISyncService>().DemarrerCycle();
     }
@@ -126,7 +130,7 @@ public partial class App : Application
             ui.SaisieEssaiFaite = true;
             UiSettingsStore.Enregistrer();
         }
-        if (!Get<IEssaiService>().Etat().Expire) return true;
+        if (!Get<IEssaiService>().Etat().Termine) return true;
         var activation = Get<ActivationViewModel>();
         activation.ConfigurerEssaiExpire();
         return new ActivationWindow { DataContext = activation }.ShowDialog() == true;

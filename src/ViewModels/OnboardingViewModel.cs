@@ -60,7 +60,7 @@ public partial class OnboardingViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private void PlusTard() => Termine?.Invoke(false);
+    private void Quitter() => Termine?.Invoke(false);
 
     private static string? Vide(string s) => string.IsNullOrWhiteSpace(s) ? null : s.Trim();
 }
