@@ -231,6 +231,18 @@ public static class Lang
         ["Impr_AucuneImprimante"] = "Aucune imprimante de ticket n'est choisie : choisissez-la dans les paramètres.",
         ["Impr_Echec"] = "L'imprimante n'a pas accepté le ticket :",
         ["Impr_Test"] = "Test d'impression",
+        ["Stock_SuppressionRefusee"] = "Cette référence a déjà des balles ou des ventes : elle ne peut pas être supprimée.",
+        ["Reception_EnteteRequise"] = "Choisissez la référence, le fournisseur et le code de la balle.",
+        ["Reception_AucunRouleau"] = "Ajoutez au moins un rouleau.",
+        ["Reception_LigneIncomplete"] = "Chaque rouleau demande une gamme, une couleur, un code et une longueur.",
+        ["Reception_CodeEnDouble"] = "Le code de rouleau « {0} » est saisi deux fois.",
+        ["Reception_AcompteInvalide"] = "L'acompte doit être entre 0 et le montant total.",
+        ["Reception_EcheancesIncorrectes"] = "Les échéances doivent totaliser le reste à payer : {0} {1}.",
+        ["Vente_Comptant"] = "Comptant",
+        ["Vente_Credit"] = "Crédit",
+        ["Vente_AucuneLigne"] = "Ajoutez au moins une ligne.",
+        ["Lot_AucunRouleau"] = "Cochez au moins un rouleau.",
+        ["Lot_PrixRequis"] = "Saisissez le prix au mètre.",
         // fin des textes français
     };
 
@@ -446,6 +458,18 @@ public static class Lang
         ["Impr_AucuneImprimante"] = "لم يتم اختيار طابعة التذاكر: اخترها في الإعدادات.",
         ["Impr_Echec"] = "لم تقبل الطابعة التذكرة:",
         ["Impr_Test"] = "تجربة الطباعة",
+        ["Stock_SuppressionRefusee"] = "لهذا المرجع بالات أو مبيعات: لا يمكن حذفه.",
+        ["Reception_EnteteRequise"] = "اختر المرجع والمورد ورمز البالة.",
+        ["Reception_AucunRouleau"] = "أضف لفة واحدة على الأقل.",
+        ["Reception_LigneIncomplete"] = "كل لفة تحتاج إلى تشكيلة ولون ورمز وطول.",
+        ["Reception_CodeEnDouble"] = "رمز اللفة « {0} » مُدخل مرتين.",
+        ["Reception_AcompteInvalide"] = "يجب أن يكون العربون بين 0 والمبلغ الإجمالي.",
+        ["Reception_EcheancesIncorrectes"] = "يجب أن يساوي مجموع الأقساط الباقي للدفع: {0} {1}.",
+        ["Vente_Comptant"] = "نقدًا",
+        ["Vente_Credit"] = "بالدين",
+        ["Vente_AucuneLigne"] = "أضف سطرًا واحدًا على الأقل.",
+        ["Lot_AucunRouleau"] = "حدد لفة واحدة على الأقل.",
+        ["Lot_PrixRequis"] = "أدخل سعر المتر.",
         // fin des textes arabes
     };
 }

@@ -230,7 +230,7 @@ public partial class ReferenceEditViewModel : ObservableObject
     }
 
     /// Copie la photo dans le dossier des photos de l'application.
-    private static string CopierPhoto(string source)
+    internal static string CopierPhoto(string source)
     {
         // Naming by GUID keeps only the extension of the source, so two photos with the same file
         // name cannot collide; overwrite is false because each name is new.

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Threading;
 using Obdatix.App.ViewModels;
 using Obdatix.App.ViewModels.Reception;
@@ -126,5 +127,11 @@ public partial class ReceptionBalleWindow : FluentWindow
                 }
             }), DispatcherPriority.Input);
         }), DispatcherPriority.Background);
+    }
+
+    private static T? FindAncestor<T>(DependencyObject? element) where T : DependencyObject
+    {
+        while (element is not null and not T) element = VisualTreeHelper.GetParent(element);
+        return element as T;
     }
 }

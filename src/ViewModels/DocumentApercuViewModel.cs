@@ -1,0 +1,51 @@
+using Obdatix.App.Models;
+using Obdatix.App.Resources;
+using Obdatix.App.Services;
+
+namespace Obdatix.App.ViewModels;
+
+/// <summary>Aperçu d'une vente enregistrée : ticket à imprimer, facture à ouvrir.</summary>
+public partial class DocumentApercuViewModel(IImpressionService impression, IDocumentService documents) : ObservableObject
+{
+    public event Action? Fermer;
+
+    [ObservableProperty] private Vente? _vente;
+    [ObservableProperty] private string? _messageStatut;
+    [ObservableProperty] private bool _occupe;
+
+    public string ClientNom => Vente?.Client?.Nom ?? Lang.Get("Commun_ClientPassage");
+
+    public void Initialiser(Vente vente)
+    {
+        Vente = vente;
+        OnPropertyChanged(nameof(ClientNom));
+    }
+
+    [RelayCommand]
+    private Task ImprimerTicketAsync() => ExecuterAsync(async v =>
+    {
+        await impression.ImprimerTicketAsync(v);
+        MessageStatut = Lang.Get("Msg_ImpressionEnvoyee");
+    });
+
+    [RelayCommand]
+    private Task OuvrirFactureAsync() => ExecuterAsync(async v =>
+    {
+        var chemin = await documents.GenererAsync(v);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(chemin) { UseShellExecute = true });
+        MessageStatut = Lang.Get("Doc_Genere") + " " + chemin;
+    });
+
+    private async Task ExecuterAsync(Func<Vente, Task> action)
+    {
+        if (Vente is null) return;
+        MessageStatut = null;
+        Occupe = true;
+        try { await action(Vente); }
+        catch (Exception ex) { MessageStatut = Lang.Get("Msg_Erreur") + " : " + ex.Message; }
+        finally { Occupe = false; }
+    }
+
+    [RelayCommand]
+    private void FermerFenetre() => Fermer?.Invoke();
+}

@@ -1,0 +1,141 @@
+using System.Collections.ObjectModel;
+using System.Windows.Media;
+using Microsoft.Win32;
+using Obdatix.App.Resources;
+using Obdatix.App.Services;
+
+namespace Obdatix.App.ViewModels;
+
+/// <summary>Écran du stock : arbre à cinq niveaux, recherche, fiches, photo de couleur et dialogues.</summary>
+public partial class StockViewModel(IStockService stock, IReferenceService references, IDialogService dialogues)
+    : ObservableObject, IRafraichissable
+{
+    private Dictionary<int, ReferenceResume> _resumes = [];
+
+    public ObservableCollection<NoeudStockVM> Racines { get; } = new();
+    [ObservableProperty] private string? _recherche;
+    [ObservableProperty] private NoeudStockVM? _selection;
+    [ObservableProperty] private FicheDetail? _fiche;
+    [ObservableProperty] private ImageSource? _photo;
+    [ObservableProperty] private FicheReferenceVue? _ficheReference;
+    [ObservableProperty] private decimal _valeurTotale;
+    [ObservableProperty] private string? _message;
+
+    public Task RafraichirAsync() => ChargerAsync();
+
+    public async Task ChargerAsync()
+    {
+        _resumes = (await references.GetReferencesResumeAsync()).ToDictionary(r => r.Id);
+        ValeurTotale = await stock.GetValeurStockTotaleAsync();
+        await RechercherAsync();
+    }
+
+    [RelayCommand]
+    private async Task RechercherAsync()
+    {
+        var lignes = string.IsNullOrWhiteSpace(Recherche) ? await stock.GetReferencesAsync() : await stock.RechercherAsync(Recherche);
+        Racines.Clear();
+        foreach (var l in lignes) Racines.Add(Noeud(l, null));
+        Selection = null;
+    }
+
+    private NoeudStockVM Noeud(LigneStock l, NoeudStockVM? parent) => new(l, this)
+    {
+        ReferenceId = l.Type == TypeNoeud.Reference ? l.Id : parent?.ReferenceId,
+        Apercu = l.Type == TypeNoeud.Reference && _resumes.TryGetValue(l.Id, out var r)
+            ? TextureTissu.Pour(TextureTissu.GrainePour(r.Code, r.Nom, r.Matiere, r.CouleurHex, r.PhotoPath)) : null,
+    };
+
+    internal async Task<IEnumerable<NoeudStockVM>> EnfantsAsync(NoeudStockVM n) => (n.Ligne.Type switch
+    {
+        TypeNoeud.Reference => await stock.GetBallesAsync(n.Ligne.Id),
+        TypeNoeud.Balle => await stock.GetGammesAsync(n.Ligne.Id),
+        TypeNoeud.Gamme => await stock.GetCouleursAsync(n.Ligne.Id),
+        _ => await stock.GetRouleauxAsync(n.Ligne.Id),
+    }).Select(l => Noeud(l, n));
+
+    async partial void OnSelectionChanged(NoeudStockVM? value)
+    {
+        Message = null;
+        Fiche = value is null ? null : await stock.GetFicheAsync(value.Ligne.Type, value.Ligne.Id);
+        Photo = Fiche?.PhotoPath is { } p ? TextureTissu.Pour("photo:" + p) : null;
+        FicheReference = value?.ReferenceId is int id ? new FicheReferenceVue(await stock.GetFicheReferenceDetailAsync(id)) : null;
+    }
+
+    [RelayCommand]
+    private async Task NouvelleReferenceAsync()
+    {
+        if (dialogues.OuvrirNouvelleReference()) await ChargerAsync();
+    }
+
+    [RelayCommand]
+    private async Task ModifierReferenceAsync()
+    {
+        if (Selection?.ReferenceId is int id && await dialogues.OuvrirModifierReferenceAsync(id)) await ChargerAsync();
+    }
+
+    [RelayCommand]
+    private async Task SupprimerReferenceAsync()
+    {
+        if (Selection?.Ligne.Type != TypeNoeud.Reference) return;
+        if (await references.SupprimerReferenceAsync(Selection.Ligne.Id)) await ChargerAsync();
+        else Message = Lang.Get("Stock_SuppressionRefusee");
+    }
+
+    [RelayCommand]
+    private async Task ReceptionnerBalleAsync()
+    {
+        if (await dialogues.OuvrirReceptionBalleAsync()) await ChargerAsync();
+    }
+
+    [RelayCommand]
+    private async Task ModifierNoteAsync()
+    {
+        if (Selection?.Ligne.Type == TypeNoeud.Balle && await dialogues.OuvrirNoteArrivageAsync(Selection.Ligne.Id)) await ChargerAsync();
+    }
+
+    [RelayCommand]
+    private async Task ChoisirPhotoCouleurAsync()
+    {
+        if (Selection is not { Ligne.Type: TypeNoeud.Couleur, ReferenceId: int refId } n) return;
+        var dlg = new OpenFileDialog { Filter = "Images|*.png;*.jpg;*.jpeg;*.bmp;*.webp", Title = Lang.Get("Ref_PhotoReelle") };
+        if (dlg.ShowDialog() != true) return;
+        await stock.DefinirPhotoCouleurAsync(refId, n.Ligne.Libelle, ReferenceEditViewModel.CopierPhoto(dlg.FileName));
+        OnSelectionChanged(n);
+    }
+}
+
+/// <summary>Nœud de l'arbre du stock : ses enfants sont lus à la première ouverture.</summary>
+public partial class NoeudStockVM : ObservableObject
+{
+    private readonly StockViewModel _ecran;
+    private bool _charge;
+
+    public NoeudStockVM(LigneStock ligne, StockViewModel ecran)
+    {
+        Ligne = ligne;
+        _ecran = ecran;
+        if (ligne.ADesEnfants) Enfants.Add(new NoeudStockVM(new LigneStock(), ecran));
+    }
+
+    public LigneStock Ligne { get; }
+    public int? ReferenceId { get; init; }
+    public ImageSource? Apercu { get; init; }
+    public ObservableCollection<NoeudStockVM> Enfants { get; } = new();
+    [ObservableProperty] private bool _estOuvert;
+    [ObservableProperty] private bool _estSelectionne;
+
+    partial void OnEstSelectionneChanged(bool value)
+    {
+        if (value) _ecran.Selection = this;
+    }
+
+    async partial void OnEstOuvertChanged(bool value)
+    {
+        if (!value || _charge) return;
+        _charge = true;
+        var enfants = await _ecran.EnfantsAsync(this);
+        Enfants.Clear();
+        foreach (var e in enfants) Enfants.Add(e);
+    }
+}

@@ -1,0 +1,26 @@
+using System.Windows;
+using Obdatix.App.ViewModels;
+using Wpf.Ui.Controls;
+
+namespace Obdatix.App.Views;
+
+public partial class VenteLotWindow : FluentWindow
+{
+    public VenteLotWindow()
+    {
+        InitializeComponent();
+        DataContextChanged += OnDataContextChanged;
+    }
+
+    private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+        if (e.OldValue is VenteLotViewModel ancien) ancien.Fermer -= OnFermer;
+        if (e.NewValue is VenteLotViewModel nouveau) nouveau.Fermer += OnFermer;
+    }
+
+    private void OnFermer(bool valide)
+    {
+        DialogResult = valide;
+        Close();
+    }
+}
