@@ -11,15 +11,8 @@ public partial class DocumentApercuViewModel(IImpressionService impression, IDoc
 
     [ObservableProperty] private Vente? _vente;
     [ObservableProperty] private string? _messageStatut;
-    [ObservableProperty] private bool _occupe;
 
-    public string ClientNom => Vente?.Client?.Nom ?? Lang.Get("Commun_ClientPassage");
-
-    public void Initialiser(Vente vente)
-    {
-        Vente = vente;
-        OnPropertyChanged(nameof(ClientNom));
-    }
+    public void Initialiser(Vente vente) => Vente = vente;
 
     [RelayCommand]
     private Task ImprimerTicketAsync() => ExecuterAsync(async v =>
@@ -40,10 +33,8 @@ public partial class DocumentApercuViewModel(IImpressionService impression, IDoc
     {
         if (Vente is null) return;
         MessageStatut = null;
-        Occupe = true;
         try { await action(Vente); }
         catch (Exception ex) { MessageStatut = Lang.Get("Msg_Erreur") + " : " + ex.Message; }
-        finally { Occupe = false; }
     }
 
     [RelayCommand]

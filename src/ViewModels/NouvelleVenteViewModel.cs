@@ -14,9 +14,9 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
     public OptionModePaiement[] ModesPaiement { get; } =
         [new(ModePaiementVente.Comptant, Lang.Get("Vente_Comptant")), new(ModePaiementVente.Credit, Lang.Get("Vente_Credit"))];
 
-    public ObservableCollection<Client> Clients { get; } = new();
     public ObservableCollection<LigneVenteVM> Lignes { get; } = new();
 
+    [ObservableProperty] private List<Client> _clients = [];
     [ObservableProperty] private OptionTypeVente? _typeChoisi;
     [ObservableProperty, NotifyPropertyChangedFor(nameof(EstCredit))] private OptionModePaiement? _modeChoisi;
     [ObservableProperty] private Client? _client;
@@ -26,7 +26,6 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
     [ObservableProperty] private decimal _acompte;
     [ObservableProperty] private DateTime? _echeance;
     [ObservableProperty] private string? _messageErreur;
-    [ObservableProperty] private bool _occupe;
 
     public bool EstCredit => ModeChoisi?.Mode == ModePaiementVente.Credit;
     /// <summary>Comme le service : chaque ligne arrondie au centime, la TVA sur le total HT.</summary>
@@ -38,8 +37,7 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
     public async Task ChargerAsync()
     {
         var choisi = Client?.Id;
-        Clients.Clear();
-        foreach (var c in await clients.GetClientsAsync()) Clients.Add(c);
+        Clients = await clients.GetClientsAsync();
         Client = Clients.FirstOrDefault(c => c.Id == choisi);
         if (Lignes.Count == 0) TauxTva = (await parametres.GetAsync()).TauxTvaParDefaut;
         TypeChoisi ??= TypesVente[0];
@@ -49,9 +47,8 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
     partial void OnClientChanged(Client? value) => _ = LireDernierPrixAsync();
     partial void OnLigneSelectionneeChanged(LigneVenteVM? value) => _ = LireDernierPrixAsync();
 
-    private async Task LireDernierPrixAsync()
-        => DernierPrix = Client is not null && LigneSelectionnee?.CouleurId is int couleurId
-            ? await ventes.GetDernierPrixAsync(Client.Id, couleurId) : null;
+    private async Task LireDernierPrixAsync() => DernierPrix = Client is not null && LigneSelectionnee?.CouleurId is int couleurId
+        ? await ventes.GetDernierPrixAsync(Client.Id, couleurId) : null;
 
     [RelayCommand]
     private void ClientDePassage() => Client = null;
@@ -67,7 +64,8 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
     [RelayCommand]
     private void RetirerLigne(LigneVenteVM? ligne)
     {
-        if (ligne is not null && Lignes.Remove(ligne)) TotauxChanges();
+        Lignes.Remove(ligne!);
+        TotauxChanges();
     }
 
     private void TotauxChanges()
@@ -80,7 +78,7 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
     [RelayCommand]
     private async Task EnregistrerAsync()
     {
-        MessageErreur = Lignes.Count == 0 ? Lang.Get("Vente_AucuneLigne")
+        MessageErreur = Lignes.Count == 0 ? Lang.Get("Commun_AucunRouleau")
             : EstCredit && Client is null ? Lang.Get("Vente_ClientRequis")
             : EstCredit && Acompte > MontantTTC ? Lang.Get("Vente_AcompteTropEleve")
             : null;
@@ -88,13 +86,9 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
         var vente = new Vente
         {
             Type = TypeChoisi!.Type, ClientId = Client?.Id, TauxTva = TauxTva, Echeance = EstCredit ? Echeance : null,
-            Lignes = Lignes.Select(l => new LigneVente
-            {
-                RouleauId = l.RouleauId, CouleurId = l.CouleurId, ReferenceId = l.ReferenceId, Designation = l.Designation,
-                QuantiteMetres = l.QuantiteMetres, PrixMetre = l.PrixMetre,
-            }).ToList(),
+            Lignes = Lignes.Select(l => new LigneVente { RouleauId = l.RouleauId, CouleurId = l.CouleurId, ReferenceId = l.ReferenceId,
+                Designation = l.Designation, QuantiteMetres = l.QuantiteMetres, PrixMetre = l.PrixMetre }).ToList(),
         };
-        Occupe = true;
         try
         {
             var enregistree = await ventes.EnregistrerVenteAsync(vente, ModeChoisi!.Mode, EstCredit ? Acompte : 0);
@@ -104,13 +98,6 @@ public partial class NouvelleVenteViewModel(IVenteService ventes, IClientService
             (Client, Acompte, Echeance, TypeChoisi, ModeChoisi) = (null, 0, null, TypesVente[0], ModesPaiement[0]);
             await dialogues.AfficherDocumentAsync(enregistree);
         }
-        catch (Exception ex)
-        {
-            MessageErreur = ex.Message;
-        }
-        finally
-        {
-            Occupe = false;
-        }
+        catch (Exception ex) { MessageErreur = ex.Message; }
     }
 }

@@ -42,7 +42,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
     private NoeudStockVM Noeud(LigneStock l, NoeudStockVM? parent) => new(l, this)
     {
         ReferenceId = l.Type == TypeNoeud.Reference ? l.Id : parent?.ReferenceId,
-        Apercu = l.Type == TypeNoeud.Reference && _resumes.TryGetValue(l.Id, out var r)
+        Apercu = _resumes.TryGetValue(l.Id, out var r) && l.Type == TypeNoeud.Reference
             ? TextureTissu.Pour(TextureTissu.GrainePour(r.Code, r.Nom, r.Matiere, r.CouleurHex, r.PhotoPath)) : null,
     };
 
@@ -62,37 +62,32 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
         FicheReference = value?.ReferenceId is int id ? new FicheReferenceVue(await stock.GetFicheReferenceDetailAsync(id)) : null;
     }
 
-    [RelayCommand]
-    private async Task NouvelleReferenceAsync()
+    private async Task RechargerSi(bool change)
     {
-        if (dialogues.OuvrirNouvelleReference()) await ChargerAsync();
+        if (change) await ChargerAsync();
     }
 
     [RelayCommand]
+    private Task NouvelleReferenceAsync() => RechargerSi(dialogues.OuvrirNouvelleReference());
+
+    [RelayCommand]
     private async Task ModifierReferenceAsync()
-    {
-        if (Selection?.ReferenceId is int id && await dialogues.OuvrirModifierReferenceAsync(id)) await ChargerAsync();
-    }
+        => await RechargerSi(Selection?.ReferenceId is int id && await dialogues.OuvrirModifierReferenceAsync(id));
 
     [RelayCommand]
     private async Task SupprimerReferenceAsync()
     {
-        if (Selection?.Ligne.Type != TypeNoeud.Reference) return;
-        if (await references.SupprimerReferenceAsync(Selection.Ligne.Id)) await ChargerAsync();
+        if (Selection?.Ligne is not { Type: TypeNoeud.Reference } l) return;
+        if (await references.SupprimerReferenceAsync(l.Id)) await ChargerAsync();
         else Message = Lang.Get("Stock_SuppressionRefusee");
     }
 
     [RelayCommand]
-    private async Task ReceptionnerBalleAsync()
-    {
-        if (await dialogues.OuvrirReceptionBalleAsync()) await ChargerAsync();
-    }
+    private async Task ReceptionnerBalleAsync() => await RechargerSi(await dialogues.OuvrirReceptionBalleAsync());
 
     [RelayCommand]
     private async Task ModifierNoteAsync()
-    {
-        if (Selection?.Ligne.Type == TypeNoeud.Balle && await dialogues.OuvrirNoteArrivageAsync(Selection.Ligne.Id)) await ChargerAsync();
-    }
+        => await RechargerSi(Selection?.Ligne is { Type: TypeNoeud.Balle } l && await dialogues.OuvrirNoteArrivageAsync(l.Id));
 
     [RelayCommand]
     private async Task ChoisirPhotoCouleurAsync()
@@ -105,7 +100,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
     }
 }
 
-/// <summary>Nœud de l'arbre du stock : ses enfants sont lus à la première ouverture.</summary>
+/// <summary>Nœud de l'arbre du stock : ses enfants sont lus à sa première ouverture.</summary>
 public partial class NoeudStockVM : ObservableObject
 {
     private readonly StockViewModel _ecran;
@@ -113,8 +108,8 @@ public partial class NoeudStockVM : ObservableObject
 
     public NoeudStockVM(LigneStock ligne, StockViewModel ecran)
     {
-        Ligne = ligne;
-        _ecran = ecran;
+        (Ligne, _ecran) = (ligne, ecran);
+        // Un nœud fictif fait paraître la flèche d'ouverture.
         if (ligne.ADesEnfants) Enfants.Add(new NoeudStockVM(new LigneStock(), ecran));
     }
 

@@ -12,11 +12,11 @@ public partial class VenteLotViewModel(IStockService stock) : ObservableObject
 
     public event Action<bool>? Fermer;
 
-    public List<ItemSelection> References { get; private set; } = [];
     public ObservableCollection<CouleurLotVM> Couleurs { get; } = new();
     /// <summary>Une ligne par rouleau choisi ; vide à l'annulation.</summary>
     public List<LigneVenteVM> LignesChoisies { get; private set; } = [];
 
+    [ObservableProperty] private List<ItemSelection> _references = [];
     [ObservableProperty] private ItemSelection? _reference;
     [ObservableProperty] private decimal _prixMetre;
     [ObservableProperty] private string? _messageErreur;
@@ -25,7 +25,6 @@ public partial class VenteLotViewModel(IStockService stock) : ObservableObject
     {
         _exclus = rouleauxExclus;
         References = await stock.GetReferencesSelectionAsync();
-        OnPropertyChanged(nameof(References));
         Reference = References.FirstOrDefault(r => r.Id == referencePreselectionnee);
         await ChargerRouleauxAsync();
     }
@@ -41,11 +40,8 @@ public partial class VenteLotViewModel(IStockService stock) : ObservableObject
             var couleur = new CouleurLotVM { CouleurId = g.Key.CouleurId, Libelle = g.Key.CouleurNom };
             foreach (var r in g)
             {
-                var vm = new RouleauLotVM
-                {
-                    RouleauId = r.RouleauId, CouleurId = r.CouleurId, CouleurNom = r.CouleurNom,
-                    CodeRouleau = r.CodeRouleau, Longueur = r.Longueur, DateEntree = r.DateEntree,
-                };
+                var vm = new RouleauLotVM { RouleauId = r.RouleauId, CouleurId = r.CouleurId, CouleurNom = r.CouleurNom,
+                    CodeRouleau = r.CodeRouleau, Longueur = r.Longueur, DateEntree = r.DateEntree };
                 vm.PropertyChanged += (_, _) => couleur.RafraichirSousTotal();
                 couleur.Rouleaux.Add(vm);
             }
@@ -58,21 +54,13 @@ public partial class VenteLotViewModel(IStockService stock) : ObservableObject
     private void Valider()
     {
         var choisis = Couleurs.SelectMany(c => c.Rouleaux).Where(r => r.EstSelectionne).ToList();
-        MessageErreur = choisis.Count == 0 ? Lang.Get("Lot_AucunRouleau") : PrixMetre <= 0 ? Lang.Get("Lot_PrixRequis") : null;
+        MessageErreur = choisis.Count == 0 ? Lang.Get("Commun_AucunRouleau") : PrixMetre <= 0 ? Lang.Get("Caisse_MontantInvalide") : null;
         if (MessageErreur is not null) return;
-        var nom = Reference!.Libelle;
-        LignesChoisies = choisis.Select(r => new LigneVenteVM
-        {
-            RouleauId = r.RouleauId, CouleurId = r.CouleurId, ReferenceId = Reference.Id, Designation = $"{nom} {r.CouleurNom}",
-            QuantiteMetres = r.Longueur, PrixMetre = PrixMetre, Lot = r.CodeRouleau,
-        }).ToList();
+        LignesChoisies = choisis.Select(r => new LigneVenteVM { RouleauId = r.RouleauId, CouleurId = r.CouleurId, ReferenceId = Reference!.Id,
+            Designation = $"{Reference.Libelle} {r.CouleurNom}", QuantiteMetres = r.Longueur, PrixMetre = PrixMetre, Lot = r.CodeRouleau }).ToList();
         Fermer?.Invoke(true);
     }
 
     [RelayCommand]
-    private void Annuler()
-    {
-        LignesChoisies = [];
-        Fermer?.Invoke(false);
-    }
+    private void Annuler() => Fermer?.Invoke(false);
 }
