@@ -48,9 +48,6 @@ public partial class ReceptionBalleViewModel(IStockService stock, IFournisseurSe
         else if (Quantites.All(q => q.Couleur != chip.Nom)) Quantites.Add(new CouleurQuantiteVM { Couleur = chip.Nom });
     }
 
-    [RelayCommand]
-    private void AjouterQuantite() => Quantites.Add(new CouleurQuantiteVM());
-
     /// <summary>Ajoute à la grille, pour la gamme saisie, le nombre de rouleaux de chaque couleur.</summary>
     [RelayCommand]
     private void RemplirGrille()

@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Obdatix.App.Resources;
@@ -12,7 +11,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
 {
     private Dictionary<int, ReferenceResume> _resumes = [];
 
-    public ObservableCollection<NoeudStockVM> Racines { get; } = new();
+    [ObservableProperty] private List<NoeudStockVM> _racines = [];
     [ObservableProperty] private string? _recherche;
     [ObservableProperty] private NoeudStockVM? _selection;
     [ObservableProperty] private FicheDetail? _fiche;
@@ -34,8 +33,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
     private async Task RechercherAsync()
     {
         var lignes = string.IsNullOrWhiteSpace(Recherche) ? await stock.GetReferencesAsync() : await stock.RechercherAsync(Recherche);
-        Racines.Clear();
-        foreach (var l in lignes) Racines.Add(Noeud(l, null));
+        Racines = lignes.Select(l => Noeud(l, null)).ToList();
         Selection = null;
     }
 
@@ -46,13 +44,13 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
             ? TextureTissu.Pour(TextureTissu.GrainePour(r.Code, r.Nom, r.Matiere, r.CouleurHex, r.PhotoPath)) : null,
     };
 
-    internal async Task<IEnumerable<NoeudStockVM>> EnfantsAsync(NoeudStockVM n) => (n.Ligne.Type switch
+    internal async Task<List<NoeudStockVM>> EnfantsAsync(NoeudStockVM n) => (n.Ligne.Type switch
     {
         TypeNoeud.Reference => await stock.GetBallesAsync(n.Ligne.Id),
         TypeNoeud.Balle => await stock.GetGammesAsync(n.Ligne.Id),
         TypeNoeud.Gamme => await stock.GetCouleursAsync(n.Ligne.Id),
         _ => await stock.GetRouleauxAsync(n.Ligne.Id),
-    }).Select(l => Noeud(l, n));
+    }).Select(l => Noeud(l, n)).ToList();
 
     async partial void OnSelectionChanged(NoeudStockVM? value)
     {
@@ -110,13 +108,13 @@ public partial class NoeudStockVM : ObservableObject
     {
         (Ligne, _ecran) = (ligne, ecran);
         // Un nœud fictif fait paraître la flèche d'ouverture.
-        if (ligne.ADesEnfants) Enfants.Add(new NoeudStockVM(new LigneStock(), ecran));
+        if (ligne.ADesEnfants) Enfants = [new NoeudStockVM(new LigneStock(), ecran)];
     }
 
     public LigneStock Ligne { get; }
     public int? ReferenceId { get; init; }
     public ImageSource? Apercu { get; init; }
-    public ObservableCollection<NoeudStockVM> Enfants { get; } = new();
+    [ObservableProperty] private List<NoeudStockVM> _enfants = [];
     [ObservableProperty] private bool _estOuvert;
     [ObservableProperty] private bool _estSelectionne;
 
@@ -129,8 +127,6 @@ public partial class NoeudStockVM : ObservableObject
     {
         if (!value || _charge) return;
         _charge = true;
-        var enfants = await _ecran.EnfantsAsync(this);
-        Enfants.Clear();
-        foreach (var e in enfants) Enfants.Add(e);
+        Enfants = await _ecran.EnfantsAsync(this);
     }
 }

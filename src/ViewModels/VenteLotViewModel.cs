@@ -9,6 +9,7 @@ namespace Obdatix.App.ViewModels;
 public partial class VenteLotViewModel(IStockService stock) : ObservableObject
 {
     private IReadOnlyCollection<int> _exclus = [];
+    private Task _chargement = Task.CompletedTask;
 
     public event Action<bool>? Fermer;
 
@@ -26,10 +27,10 @@ public partial class VenteLotViewModel(IStockService stock) : ObservableObject
         _exclus = rouleauxExclus;
         References = await stock.GetReferencesSelectionAsync();
         Reference = References.FirstOrDefault(r => r.Id == referencePreselectionnee);
-        await ChargerRouleauxAsync();
+        await _chargement;
     }
 
-    partial void OnReferenceChanged(ItemSelection? value) => _ = ChargerRouleauxAsync();
+    partial void OnReferenceChanged(ItemSelection? value) => _chargement = ChargerRouleauxAsync();
 
     private async Task ChargerRouleauxAsync()
     {

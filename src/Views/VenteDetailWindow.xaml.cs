@@ -1,20 +1,16 @@
-using System.Windows;
 using Obdatix.App.ViewModels;
-using Wpf.Ui.Controls;
 
 namespace Obdatix.App.Views;
 
-public partial class VenteDetailWindow : FluentWindow
+public partial class VenteDetailWindow : Wpf.Ui.Controls.FluentWindow
 {
     public VenteDetailWindow()
     {
         InitializeComponent();
-        DataContextChanged += OnDataContextChanged;
-    }
-
-    private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-    {
-        if (e.OldValue is VenteDetailViewModel ancien) ancien.Fermer -= Close;
-        if (e.NewValue is VenteDetailViewModel nouveau) nouveau.Fermer += Close;
+        DataContextChanged += (_, e) =>
+        {
+            if (e.OldValue is VenteDetailViewModel ancien) ancien.Fermer -= Close;
+            if (e.NewValue is VenteDetailViewModel nouveau) nouveau.Fermer += Close;
+        };
     }
 }

@@ -1,10 +1,9 @@
 using System.Windows;
 using Obdatix.App.ViewModels;
-using Wpf.Ui.Controls;
 
 namespace Obdatix.App.Views;
 
-public partial class VenteLotWindow : FluentWindow
+public partial class VenteLotWindow : Wpf.Ui.Controls.FluentWindow
 {
     public VenteLotWindow()
     {
