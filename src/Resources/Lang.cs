@@ -261,6 +261,15 @@ public static class Lang
         ["Param_SauvegardeFaite"] = "Sauvegarde enregistrée : {0}",
         ["Param_RestaurationAuDemarrage"] = "La sauvegarde sera restaurée au prochain démarrage.",
         ["Param_ReinitFaite"] = "Les données ont été remises à zéro.",
+        ["Stock_SuppressionRefusee"] = "Une référence qui a des balles ou des ventes ne peut pas être supprimée.",
+        ["Reception_EnteteRequise"] = "La référence, le fournisseur et le code sont obligatoires.",
+        ["Commun_AucunRouleau"] = "Ajoutez au moins un rouleau.",
+        ["Reception_LigneIncomplete"] = "Chaque rouleau demande gamme, couleur, code et longueur.",
+        ["Reception_CodeEnDouble"] = "Le code de rouleau « {0} » est saisi deux fois.",
+        ["Reception_AcompteInvalide"] = "L'acompte doit être entre 0 et le montant total.",
+        ["Reception_EcheancesIncorrectes"] = "Les échéances doivent totaliser le reste à payer : {0:N2} {1}.",
+        ["Vente_Comptant"] = "Comptant",
+        ["Vente_Credit"] = "Crédit",
         // fin des textes français
     };
 
@@ -506,6 +515,15 @@ public static class Lang
         ["Param_SauvegardeFaite"] = "تم حفظ النسخة الاحتياطية: {0}",
         ["Param_RestaurationAuDemarrage"] = "ستتم استعادة النسخة الاحتياطية عند التشغيل القادم.",
         ["Param_ReinitFaite"] = "تمت إعادة تعيين البيانات.",
+        ["Stock_SuppressionRefusee"] = "لا يمكن حذف مرجع له بالات أو مبيعات.",
+        ["Reception_EnteteRequise"] = "المرجع والمورد والرمز إلزامية.",
+        ["Commun_AucunRouleau"] = "أضف لفة واحدة على الأقل.",
+        ["Reception_LigneIncomplete"] = "كل لفة تحتاج تشكيلة ولونًا ورمزًا وطولًا.",
+        ["Reception_CodeEnDouble"] = "رمز اللفة « {0} » مُدخل مرتين.",
+        ["Reception_AcompteInvalide"] = "يجب أن يكون العربون بين 0 والمبلغ الإجمالي.",
+        ["Reception_EcheancesIncorrectes"] = "يجب أن يساوي مجموع الأقساط الباقي للدفع: {0:N2} {1}.",
+        ["Vente_Comptant"] = "نقدًا",
+        ["Vente_Credit"] = "بالدين",
         // fin des textes arabes
     };
 }
