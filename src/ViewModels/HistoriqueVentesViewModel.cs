@@ -1,6 +1,4 @@
 using System.Collections.ObjectModel;
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
 using Obdatix.App.Models;
 using Obdatix.App.Services;
 
@@ -19,12 +17,7 @@ public partial class HistoriqueVentesViewModel : ObservableObject
     [ObservableProperty] private DateTime? _du;
     [ObservableProperty] private DateTime? _au;
     [ObservableProperty] private VenteHistoriqueVM? _venteSelectionnee;
-    [ObservableProperty] private bool _occupe;
     [ObservableProperty] private string? _messageVide;
-
-    // Vrai quand aucun filtre n'est paramétré ET que la liste est vide : on est
-    // face à une base réellement vierge plutôt que face à des filtres trop stricts.
-    [ObservableProperty] private bool _aucuneVenteDuTout;
 
     public ObservableCollection<VenteHistoriqueVM> Ventes { get; } = new();
     public ObservableCollection<Client> Clients { get; } = new();
@@ -53,44 +46,28 @@ public partial class HistoriqueVentesViewModel : ObservableObject
     [RelayCommand]
     private async Task FiltrerAsync()
     {
-        // While true the empty-list message stays hidden; the finally resets it even when the
-        // service throws, so the view never stays stuck in the busy state.
-        Occupe = true; // masque le message « Aucune vente » pendant le rechargement
-
-        try
+        var filtre = new VenteFiltre
         {
-            var filtre = new VenteFiltre
-            {
-                ClientId = FiltreClient?.Id,
-                ReferenceId = FiltreReference?.Id,
-                Du = Du,
-                Au = Au
-            };
-            var list = await _venteService.GetVentesAsync(filtre);
-            // Cleared only after the query returns, so a failing query leaves the previous rows on
-            // screen.
-            Ventes.Clear();
-            foreach (var v in list) Ventes.Add(new VenteHistoriqueVM(v));
+            ClientId = FiltreClient?.Id,
+            ReferenceId = FiltreReference?.Id,
+            Du = Du,
+            Au = Au
+        };
+        var list = await _venteService.GetVentesAsync(filtre);
+        // Cleared only after the query returns, so a failing query leaves the previous rows on
+        // screen.
+        Ventes.Clear();
+        foreach (var v in list) Ventes.Add(new VenteHistoriqueVM(v));
 
-            // Set to null whenever rows exist, so a message left from an earlier empty search
-            // disappears.
-            MessageVide = Ventes.Count == 0 ? Obdatix.App.Resources.Lang.Get("Historique_Vide") : null;
-            // Only true when the list is empty and every filter is unset; an empty result with any
-            // filter set means the filters are too strict, not that the base has no sales.
-            AucuneVenteDuTout = Ventes.Count == 0 && FiltreClient == null && FiltreReference == null
-                && Du == null && Au == null;
-        }
-        finally
-        {
-            Occupe = false;
-        }
+        // Set to null whenever rows exist, so a message left from an earlier empty search
+        // disappears.
+        MessageVide = Ventes.Count == 0 ? Obdatix.App.Resources.Lang.Get("Historique_Vide") : null;
     }
 
     [RelayCommand]
     private async Task ReinitialiserAsync()
     {
-        // All four filters are cleared before reloading, so the reload runs unfiltered and can set
-        // AucuneVenteDuTout.
+        // All four filters are cleared before reloading, so the reload runs unfiltered.
         FiltreClient = null;
         FiltreReference = null;
         Du = null;

@@ -12,7 +12,6 @@ public class LigneVenteVM
     public string Designation { get; init; } = string.Empty;
     public double QuantiteMetres { get; init; }
     public decimal PrixMetre { get; init; }
-    public decimal PrixAchatSnapshot { get; init; }
     public string? Lot { get; init; }
 
     /// <summary>

@@ -1,7 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Windows;
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
 using Obdatix.App.Models;
 using Obdatix.App.Resources;
 using Obdatix.App.Services;
@@ -79,16 +76,6 @@ public partial class VenteDetailViewModel : ObservableObject
             MessageStatut = Lang.Get("Msg_SelLigneRetour");
             return;
         }
-        // QuantiteNette is the sold quantity minus what was already returned, so a line can be
-        // returned in several parts but never beyond what remains; zero or negative quantities are
-        // refused.
-        if (QuantiteRetour <= 0 || QuantiteRetour > LigneSelectionnee.QuantiteNette)
-        {
-            MessageStatut = string.Format(Lang.Get("Msg_QuantiteRetourInvalide"),
-                LigneSelectionnee.QuantiteNette.ToString("N2", Dz), Lang.Metre);
-            return;
-        }
-
         try
         {
             await _venteService.RetournerLigneAsync(LigneSelectionnee.Id, QuantiteRetour, MotifRetour);
@@ -102,10 +89,7 @@ public partial class VenteDetailViewModel : ObservableObject
             await ChargerAsync();
             MessageStatut = Lang.Get("Msg_RetourEnregistre");
         }
-        catch (Exception ex)
-        {
-            MessageBox.Show(ex.Message, Lang.Get("Msg_Erreur"), MessageBoxButton.OK, MessageBoxImage.Error);
-        }
+        catch (Exception ex) { MessageStatut = ex.Message; }
     }
 
     [RelayCommand]
@@ -133,7 +117,6 @@ public class LigneDetailVM
     public string PrixTexte { get; }
     public string MontantTexte { get; }
     public string RetourTexte { get; }
-    public double QuantiteNette { get; }
 
     public LigneDetailVM(LigneVente l)
     {
@@ -142,9 +125,6 @@ public class LigneDetailVM
         QuantiteTexte = $"{l.QuantiteMetres.ToString("N2", Dz)} m";
         PrixTexte = l.PrixMetre.ToString("N2", Dz);
         MontantTexte = $"{l.MontantLigne.ToString("N2", Dz)} {Lang.Devise}";
-        // Example: 12.50 m sold with 4.00 m already returned leaves 8.50 m that can still be
-        // returned.
-        QuantiteNette = l.QuantiteMetres - l.QuantiteRetournee;
         // Lines with no return show a dash instead of a zero quantity.
         RetourTexte = l.QuantiteRetournee > 0
             ? $"{Lang.Get("Vente_Retourne")} {l.QuantiteRetournee.ToString("N2", Dz)} {Lang.Metre}"

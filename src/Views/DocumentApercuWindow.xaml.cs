@@ -1,4 +1,3 @@
-using System.Windows;
 using Obdatix.App.ViewModels;
 
 namespace Obdatix.App.Views;
@@ -8,24 +7,13 @@ namespace Obdatix.App.Views;
 /// </summary>
 public partial class DocumentApercuWindow : Wpf.Ui.Controls.FluentWindow
 {
-    /// <summary>Constructeur de la <see cref="DocumentApercuWindow"/>.</summary>
     public DocumentApercuWindow()
     {
         InitializeComponent();
-        DataContextChanged += OnDataContextChanged;
+        DataContextChanged += (_, e) =>
+        {
+            if (e.OldValue is DocumentApercuViewModel ancien) ancien.Fermer -= Close;
+            if (e.NewValue is DocumentApercuViewModel nouveau) nouveau.Fermer += Close;
+        };
     }
-
-    private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-    {
-        // Detach first so a replaced model's Fermer no longer closes this window.
-        if (e.OldValue is DocumentApercuViewModel old)
-            old.Fermer -= OnFermer;
-        if (e.NewValue is DocumentApercuViewModel vm)
-            vm.Fermer += OnFermer;
-    }
-
-    /// <summary>
-    /// Closes without setting a dialog result.
-    /// </summary>
-    private void OnFermer() => Close();
 }

@@ -1,4 +1,3 @@
-using System.Windows;
 using Obdatix.App.ViewModels;
 
 namespace Obdatix.App.Views;
@@ -8,18 +7,12 @@ public partial class VenteLotWindow : Wpf.Ui.Controls.FluentWindow
     public VenteLotWindow()
     {
         InitializeComponent();
-        DataContextChanged += OnDataContextChanged;
+        DataContextChanged += (_, e) =>
+        {
+            if (e.OldValue is VenteLotViewModel ancien) ancien.Fermer -= OnFermer;
+            if (e.NewValue is VenteLotViewModel nouveau) nouveau.Fermer += OnFermer;
+        };
     }
 
-    private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-    {
-        if (e.OldValue is VenteLotViewModel ancien) ancien.Fermer -= OnFermer;
-        if (e.NewValue is VenteLotViewModel nouveau) nouveau.Fermer += OnFermer;
-    }
-
-    private void OnFermer(bool valide)
-    {
-        DialogResult = valide;
-        Close();
-    }
+    private void OnFermer(bool valide) => DialogResult = valide;
 }

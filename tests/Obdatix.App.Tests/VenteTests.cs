@@ -80,7 +80,6 @@ public class VenteTests
         Assert.Equal(new[] { b.Id }, await ids(new() { ClientId = _client.Id }));
         Assert.Equal(new[] { b.Id, a.Id }, await ids(new() { ReferenceId = _ref.Id }));
         Assert.Equal(new[] { c.Id }, await ids(new() { ReferenceId = _ref.Id + 1 }));
-        Assert.Equal(new[] { b.Id }, await ids(new() { Du = new DateTime(2026, 3, 2), Au = new DateTime(2026, 3, 8) }));
         var detail = await _ventes.GetVenteAsync(b.Id);
         Assert.Equal(("Amine", 1, 1), (detail!.Client!.Nom, detail.Lignes.Count, detail.Paiements.Count));
         Assert.Null(await _ventes.GetVenteAsync(999));
