@@ -22,7 +22,6 @@ public class DashboardService(IDbContextFactory<ObdatixDbContext> fabrique) : ID
         var ventesMois = ventes.Where(v => v.Jour >= debutMois).Sum(v => v.Ttc);
         var objectif = (await db.ParametresSociete.AsNoTracking().FirstOrDefaultAsync())?.ObjectifCaMensuel;
 
-        var caisse = await db.MouvementsCaisse.AsNoTracking().Select(m => new { m.Sens, m.Montant }).ToListAsync();
         var (creances, dettes, stock) = await BilanService.EncoursAsync(db);
 
         var rouleaux = await db.Rouleaux.AsNoTracking().Where(r => r.Statut != StatutRouleau.Retire)
@@ -62,7 +61,7 @@ public class DashboardService(IDbContextFactory<ObdatixDbContext> fabrique) : ID
             VentesMois = ventesMois,
             ObjectifMois = objectif,
             PourcentageObjectif = objectif > 0 ? (double)(ventesMois / objectif.Value * 100) : 0,
-            SoldeCaisse = caisse.Sum(m => m.Sens == SensCaisse.Entree ? m.Montant : -m.Montant),
+            SoldeCaisse = await new CaisseService(_fabrique).GetSoldeAsync(),
             CreancesEnCours = creances, DettesEnCours = dettes, ValeurStock = stock,
             AlertesStock = alertes,
             Echeances = echeances,

@@ -20,16 +20,10 @@ public class DetteService(IDbContextFactory<ObdatixDbContext> fabrique) : IDette
             var prochaine = b.Echeances.Where(e => !e.EstPaye).OrderBy(e => e.DateEcheance).FirstOrDefault();
             return new DetteBalle
             {
-                BalleId = b.Id,
-                CodeBalle = b.CodeBalle,
-                FournisseurId = b.FournisseurId,
-                FournisseurNom = b.Fournisseur?.Nom ?? string.Empty,
-                MontantTotal = b.MontantTotalAchat,
-                MontantPaye = b.MontantPaye,
-                Reste = b.ResteDu,
-                ProchaineEcheance = prochaine?.DateEcheance,
-                ProchaineEcheanceMontant = prochaine is null ? null : prochaine.MontantPrevu - prochaine.MontantPaye,
-                EnRetard = prochaine is not null && prochaine.DateEcheance.Date < DateTime.Today,
+                BalleId = b.Id, CodeBalle = b.CodeBalle, FournisseurId = b.FournisseurId, FournisseurNom = b.Fournisseur?.Nom ?? "",
+                MontantTotal = b.MontantTotalAchat, MontantPaye = b.MontantPaye, Reste = b.ResteDu,
+                ProchaineEcheance = prochaine?.DateEcheance, ProchaineEcheanceMontant = prochaine?.MontantPrevu - prochaine?.MontantPaye,
+                EnRetard = prochaine?.DateEcheance.Date < DateTime.Today,
             };
         }).OrderBy(d => d.ProchaineEcheance ?? DateTime.MaxValue).ThenBy(d => d.CodeBalle).ToList();
     }

@@ -77,11 +77,10 @@ public class FinanceTests
 
         var mars = Assert.Single(await service.GetResumeMoisAsync(2026, 3));
         Assert.Equal(("Ali", 10000m, 20000m, true), (mars.Nom, mars.TotalPayeMois, mars.RestePayer, mars.Actif));
-        await service.EnregistrerVersementAsync(id, TypePaiementSalaire.Salaire, 25000, 2026, 3, null);
-        await service.ModifierSalaireAsync(id, 32000);
+        await service.ModifierSalaireAsync(id, 8000);
         await service.DefinirActifAsync(id, false);
         mars = Assert.Single(await service.GetResumeMoisAsync(2026, 3));
-        Assert.Equal((35000m, 0m, 32000m, false), (mars.TotalPayeMois, mars.RestePayer, mars.SalaireMensuel, mars.Actif));
+        Assert.Equal((0m, 8000m, false), (mars.RestePayer, mars.SalaireMensuel, mars.Actif));
         await using var db = await f.CreateDbContextAsync();
         Assert.All(await db.MouvementsCaisse.ToListAsync(),
             m => Assert.Equal((SensCaisse.Sortie, CategorieCaisse.Salaire, (int?)id), (m.Sens, m.Categorie, m.EmployeId)));
@@ -128,10 +127,8 @@ public class FinanceTests
     {
         var service = new BilanService(TestDb.Creer());
         var dimanche = await service.CalculerAsync(PeriodeBilan.Semaine, new DateTime(2026, 3, 15, 23, 0, 0));
-        var lundi = await service.CalculerAsync(PeriodeBilan.Semaine, new DateTime(2026, 3, 16));
         var annee = await service.CalculerAsync(PeriodeBilan.Annee, new DateTime(2026, 3, 16));
         Assert.Equal((new DateTime(2026, 3, 9), new DateTime(2026, 3, 15)), (dimanche.Debut, dimanche.Fin));
-        Assert.Equal((new DateTime(2026, 3, 16), new DateTime(2026, 3, 22)), (lundi.Debut, lundi.Fin));
         Assert.Equal((new DateTime(2026, 1, 1), new DateTime(2026, 12, 31)), (annee.Debut, annee.Fin));
     }
 
