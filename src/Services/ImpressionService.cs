@@ -28,10 +28,9 @@ public class ImpressionService : IImpressionService
         try
         {
             if (!EnumPrinters(Locales | Connexions, null, 4, tampon, taille, out _, out var nombre)) return [];
-            // PRINTER_INFO_4 : nom, serveur (pointeurs) puis attributs.
-            var pas = Marshal.SizeOf<InfoImprimante4>();
+            // PRINTER_INFO_4 : nom, serveur (pointeurs) puis attributs, soit trois pointeurs de large.
             return Enumerable.Range(0, nombre)
-                .Select(i => Marshal.PtrToStringUni(Marshal.ReadIntPtr(tampon, i * pas)) ?? "")
+                .Select(i => Marshal.PtrToStringUni(Marshal.ReadIntPtr(tampon, i * 3 * IntPtr.Size)) ?? "")
                 .Where(n => n.Length > 0).ToList();
         }
         finally { Marshal.FreeHGlobal(tampon); }
@@ -135,13 +134,6 @@ public class ImpressionService : IImpressionService
         public string? Nom;
         public string? Fichier;
         public string? Type;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    private struct InfoImprimante4
-    {
-        public IntPtr Nom, Serveur;
-        public int Attributs;
     }
 
     [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true)]

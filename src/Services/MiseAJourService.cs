@@ -22,10 +22,7 @@ public class MiseAJourService(HttpClient http, Action quitter) : IMiseAJourServi
                 || publiee <= typeof(MiseAJourService).Assembly.GetName().Version) return null!;
             return new MajInfo { Version = m.Version, Url = new Uri(http.BaseAddress!, m.Url).ToString(), Sha256 = m.Sha256, Notes = m.Notes };
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException)
-        {
-            return null!;
-        }
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or System.Text.Json.JsonException) { return null!; }
     }
 
     /// <summary>Télécharge dans un fichier temporaire (progression de 0 à 1) ; lève si le SHA-256 diffère.</summary>

@@ -16,10 +16,7 @@ public class PaiementCloudClient(HttpClient http, ILicenseService licence) : IPa
             using var reponse = await http.PostAsJsonAsync("api/paiements/checkout", demande);
             return reponse.IsSuccessStatusCode ? (await reponse.Content.ReadFromJsonAsync<CheckoutResponse>())! : null!;
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or InvalidOperationException or System.Text.Json.JsonException)
-        {
-            return null!;
-        }
+        catch (Exception e) when (Echec(e)) { return null!; }
     }
 
     public async Task<bool> RecupererEtActiverLicenceAsync()
@@ -31,9 +28,8 @@ public class PaiementCloudClient(HttpClient http, ILicenseService licence) : IPa
             var recue = await reponse.Content.ReadFromJsonAsync<LicenceResponse>();
             return recue is not null && licence.Activer(recue.Cle).CleValide;
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or InvalidOperationException or System.Text.Json.JsonException)
-        {
-            return false;
-        }
+        catch (Exception e) when (Echec(e)) { return false; }
     }
+
+    private static bool Echec(Exception e) => e is HttpRequestException or TaskCanceledException or InvalidOperationException or System.Text.Json.JsonException;
 }

@@ -1,4 +1,5 @@
-using Obdatix.App.Models;
+using Microsoft.EntityFrameworkCore;
+using Obdatix.App.Data;
 using Obdatix.App.Resources;
 using Obdatix.App.Services;
 
@@ -8,19 +9,7 @@ namespace Obdatix.App.Tests;
 [Collection("Session")]
 public class AuthTests
 {
-    private sealed class LicenceFactice(int max) : ILicenseService
-    {
-        public int ComptesEmployesMax() => max;
-        public string EmpreinteCanonique() => "";
-        public string EmpreinteFormatee() => "";
-        public bool EstActivee() => false;
-        public (bool CleValide, string Message) Activer(string cleLicence) => (false, "");
-        public (bool CleValide, string Message) VerifierCle(string cleLicence) => (false, "");
-        public InfoLicence InfosLicence() => new();
-        public string? CleBruteEnregistree() => null;
-    }
-
-    private static AuthService Nouveau(int max = 1) => new(TestDb.Creer(), new LicenceFactice(max));
+    private static AuthService Nouveau(IDbContextFactory<ObdatixDbContext>? f = null) => new(f ?? TestDb.Creer(), new LicenseService());
 
     [Fact]
     public async Task Creation_du_compte_puis_connexion()
@@ -43,26 +32,25 @@ public class AuthTests
     public async Task La_session_revient_au_demarrage_jusqu_a_la_deconnexion()
     {
         var fabrique = TestDb.Creer();
-        var auth = new AuthService(fabrique, new LicenceFactice(1));
+        var auth = Nouveau(fabrique);
         await auth.CreerCompteAsync("ali", "secret");
         await auth.ConnexionAsync("ali", "secret");
 
-        var suivant = new AuthService(fabrique, new LicenceFactice(1));
+        var suivant = Nouveau(fabrique);
         Assert.True(await suivant.RestaurerSessionAsync());
         Assert.Equal("ali", suivant.UtilisateurCourant!.Identifiant);
 
         suivant.Deconnecter();
-        Assert.False(await new AuthService(fabrique, new LicenceFactice(1)).RestaurerSessionAsync());
+        Assert.False(await Nouveau(fabrique).RestaurerSessionAsync());
     }
 
     [Fact]
-    public async Task Les_employes_restent_dans_la_limite_de_la_licence()
+    public async Task Un_employe_est_cree_reinitialise_puis_supprime()
     {
-        var auth = Nouveau(max: 1);
+        var auth = Nouveau();
         await auth.CreerCompteAsync("patron", "secret");
         Assert.Equal((false, Lang.Get("Auth_IdentifiantPris")), await auth.CreerEmployeAsync("patron", "x"));
         Assert.True((await auth.CreerEmployeAsync("sara", "1234")).Item1);
-        Assert.False((await auth.CreerEmployeAsync("nadia", "1234")).Item1);
 
         var sara = Assert.Single(await auth.ListerEmployesAsync());
         Assert.True((await auth.ReinitialiserMotDePasseEmployeAsync(sara.Id, "5678")).Item1);

@@ -26,12 +26,6 @@ public class CloudTests
         public HttpClient Client() => new(this) { BaseAddress = new Uri("http://cloud.test/") };
     }
 
-    private sealed class Releve : IProgress<double>
-    {
-        public List<double> Valeurs = [];
-        public void Report(double v) => Valeurs.Add(v);
-    }
-
     [Fact]
     public async Task Une_demande_d_essai_part_ou_attend_le_retour_du_cloud()
     {
@@ -68,13 +62,13 @@ public class CloudTests
 
         var maj = await service.VerifierAsync();
         Assert.Equal("http://cloud.test/fichiers/setup-test.exe", maj.Url);
-        var releve = new Releve();
-        var chemin = await service.TelechargerEtVerifierAsync(maj, releve);
+        var releve = Faux<IProgress<double>>.Creer();
+        var chemin = await service.TelechargerEtVerifierAsync(maj, releve.Objet);
         Assert.Equal(installateur, File.ReadAllBytes(chemin));
-        Assert.Equal((0, 1), (releve.Valeurs[0], releve.Valeurs[^1]));
+        Assert.Equal(("Report(0)", "Report(1)"), (releve.Appels[0], releve.Appels[^1]));
 
         var alteree = new MajInfo { Version = maj.Version, Url = maj.Url, Sha256 = new string('0', 64) };
-        await Assert.ThrowsAsync<InvalidOperationException>(() => service.TelechargerEtVerifierAsync(alteree, releve));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => service.TelechargerEtVerifierAsync(alteree, releve.Objet));
         Assert.False(File.Exists(chemin));
 
         manifeste.Version = "0.9.0";

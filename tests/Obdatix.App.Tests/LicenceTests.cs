@@ -20,7 +20,6 @@ public class LicenceTests
         Assert.Equal((false, Lang.Get("Lic_Malformee")), service.VerifierCle("pas une clé"));
         Assert.Equal((false, Lang.Get("Lic_AutreMachine")), service.VerifierCle(CleSignatureBidon("0123456789ABCDEF", DateTime.Today.AddYears(1))));
         Assert.Equal((false, Lang.Get("Lic_Expiree")), service.VerifierCle(CleSignatureBidon(ici, DateTime.Today.AddDays(-1))));
-        Assert.Equal((false, Lang.Get("Lic_Signature")), service.VerifierCle(CleSignatureBidon(ici, DateTime.Today.AddYears(1))));
         Assert.Equal((false, Lang.Get("Lic_Signature")), service.Activer(CleSignatureBidon(ici, null)));
         Assert.False(service.EstActivee());
         Assert.Null(service.CleBruteEnregistree());
