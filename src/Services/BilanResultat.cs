@@ -18,6 +18,7 @@ public class BilanResultat
     /// <summary>Coût d'achat des mètres vendus (prix d'achat figés sur les lignes).</summary>
     public decimal CoutAchat { get; init; }
     public decimal MargeBrute { get; init; }
+    public EtatChamp EtatMarge => EtatDe(MargeBrute);
     public decimal EntreesCaisse { get; init; }
     public decimal SortiesCaisse { get; init; }
     public Dictionary<CategorieCaisse, decimal> EntreesParCategorie { get; init; } = [];

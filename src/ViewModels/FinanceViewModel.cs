@@ -1,14 +1,8 @@
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
 using Obdatix.App.Services;
 
 namespace Obdatix.App.ViewModels;
 
-/// <summary>
-/// VM de la section Finance : conteneur avec 5 sous-sections (roadmap §4.4) —
-/// Caisse, Créances, Dettes, Salaires, Bilan.
-/// Pattern onglets : un seul ContentControl côté View affiche la sous-section active.
-/// </summary>
+/// <summary>Finance : caisse, créances, dettes, salaires et bilan, un onglet à la fois ; l'employé n'a que les créances.</summary>
 public partial class FinanceViewModel : ObservableObject, IRafraichissable
 {
     private readonly IAuthService _auth;
@@ -26,10 +20,6 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
     [ObservableProperty]
     private bool _afficheBilan;
 
-    /// <summary>
-    /// A single instance holds all five sub-views; only one Affiche* flag is true at any time, and
-    /// that flag decides which one the view shows.
-    /// </summary>
     public FinanceViewModel(
         CaisseViewModel caisse,
         CreancesViewModel creances,
@@ -45,8 +35,6 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
         Bilan = bilan;
         _auth = auth;
 
-        // ARCH-013 : employé → vue limitée à Crédits (Créances). La sous-section par défaut
-        // devient Créances pour ne pas atterrir sur une vue interdite.
         if (_auth.EstEmploye)
         {
             _afficheCaisse = false;
@@ -60,26 +48,14 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
     public SalairesViewModel Salaires { get; }
     public BilanViewModel Bilan { get; }
 
-    /// <summary>Reflet de <see cref="IAuthService.EstPatron"/> — la View masque les onglets Caisse/Dettes si false.</summary>
     public bool EstPatron => _auth.EstPatron;
 
-    /// <summary>
-    /// Titre aligné sur le rôle (P2-005) : un employé accède à Finance via le bouton
-    /// « Soldes clients » — le titre unique « Finance/Trésorerie » était incohérent avec
-    /// l'entrée visible du menu. Le patron garde le titre Finance.
-    /// </summary>
     public string TitreSection => _auth.EstEmploye
         ? Resources.Lang.Get("Nav_SoldesClients")
         : Resources.Lang.Get("Nav_Finance");
 
-    /// <summary>
-    /// FIN-016 — chargement explicite à l'arrivée sur la section (anti re-pop ; même logique que
-    /// les onglets). Employé → Créances (seul onglet visible) ; patron → onglet Caisse/Trésorerie.
-    /// </summary>
     public async Task ChargerAsync()
     {
-        // The first load follows the role, not the current flags, so an employee never loads
-        // Caisse.
         if (_auth.EstEmploye)
             await Creances.ChargerAsync();
         else
@@ -88,8 +64,6 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
 
     public async Task RafraichirAsync()
     {
-        // Only the visible sub-section is reloaded. The order follows Basculer, which keeps
-        // exactly one flag true.
         if (AfficheCaisse) await Caisse.ChargerAsync();
         else if (AfficheCreances) await Creances.ChargerAsync();
         else if (AfficheDettes) await Dettes.ChargerAsync();
@@ -100,8 +74,6 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
     [RelayCommand]
     private async Task AfficherCaisseAsync()
     {
-        // This guard repeats the one in the view, so the command cannot switch an employee to a
-        // forbidden tab even if it is called another way.
         if (_auth.EstEmploye) return;
         Basculer(caisse: true);
         await Caisse.ChargerAsync();
@@ -110,7 +82,6 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
     [RelayCommand]
     private async Task AfficherCreancesAsync()
     {
-        // Créances is the one tab open to every role, so it has no role check.
         Basculer(creances: true);
         await Creances.ChargerAsync();
     }
@@ -139,11 +110,6 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
         await Bilan.ChargerAsync();
     }
 
-    /// <summary>
-    /// Every flag is reset on each call, so calling it with one argument leaves exactly that tab
-    /// shown. The flags are switched before loading, so the view changes at once, before the data
-    /// arrives.
-    /// </summary>
     private void Basculer(bool caisse = false, bool creances = false, bool dettes = false, bool salaires = false, bool bilan = false)
     {
         AfficheCaisse = caisse;

@@ -7,10 +7,8 @@ namespace Obdatix.App.Views;
 /// </summary>
 public partial class BilanView : UserControl
 {
-    /// <summary>Constructeur de la <see cref="BilanView"/>.</summary>
     public BilanView()
     {
-        // Loads the XAML content; the view has no logic of its own.
         InitializeComponent();
     }
 }

@@ -7,10 +7,8 @@ namespace Obdatix.App.Views;
 /// </summary>
 public partial class CaisseView : UserControl
 {
-    /// <summary>Constructeur de la <see cref="CaisseView"/>.</summary>
     public CaisseView()
     {
-        // Loads the XAML content; the view has no logic of its own.
         InitializeComponent();
     }
 }

@@ -7,10 +7,8 @@ namespace Obdatix.App.Views;
 /// </summary>
 public partial class CreancesView : UserControl
 {
-    /// <summary>Constructeur de la <see cref="CreancesView"/>.</summary>
     public CreancesView()
     {
-        // Loads the XAML content; the view has no logic of its own.
         InitializeComponent();
     }
 }

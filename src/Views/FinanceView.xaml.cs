@@ -7,10 +7,8 @@ namespace Obdatix.App.Views;
 /// </summary>
 public partial class FinanceView : UserControl
 {
-    /// <summary>Constructeur de la <see cref="FinanceView"/>.</summary>
     public FinanceView()
     {
-        // Loads the XAML content; the view has no logic of its own.
         InitializeComponent();
     }
 }

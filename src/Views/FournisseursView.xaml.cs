@@ -14,8 +14,6 @@ public partial class FournisseursView : UserControl
     {
         if (e.NewValue is ViewModels.FournisseursViewModel vm)
         {
-            // The debt column shows only when the view model reports the owner role, and this is
-            // evaluated each time the data context changes.
             ColonneDette.Visibility = vm.EstPatron ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
     }

@@ -18,9 +18,7 @@ public partial class ParametresView : UserControl
             return;
         }
 
-        // The password is taken from the PasswordBox directly because it cannot be bound.
         await vm.AjouterEmployeAsync(NouvelEmployeMdp.Password);
-        // The box is cleared once the call returns, so the typed password does not stay on screen.
         NouvelEmployeMdp.Password = string.Empty;
     }
 

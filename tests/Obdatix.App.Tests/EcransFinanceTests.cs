@@ -9,26 +9,7 @@ namespace Obdatix.App.Tests;
 
 public class EcransFinanceTests
 {
-    /// <summary>Seule la confirmation de remise à zéro sert ici.</summary>
-    private sealed class Dialogues : IDialogService
-    {
-        public bool Confirme;
-        public bool OuvrirConfirmationReinitialisation() => Confirme;
-        public Task<bool> OuvrirReceptionBalleAsync() => throw null!;
-        public Task<bool> OuvrirNoteArrivageAsync(int balleId) => throw null!;
-        public bool OuvrirNouvelleReference() => throw null!;
-        public Task<bool> OuvrirModifierReferenceAsync(int referenceId) => throw null!;
-        public Task<List<LigneVenteVM>> OuvrirVenteLotAsync(IReadOnlyCollection<int> rouleauxExclus, int? referencePreselectionnee) => throw null!;
-        public Task AfficherDocumentAsync(Vente vente) => throw null!;
-        public Task<bool> OuvrirVenteDetailAsync(int venteId) => throw null!;
-        public Task<bool> OuvrirOnboardingAsync() => throw null!;
-        public bool OuvrirActivation() => throw null!;
-        public void OuvrirAPropos() => throw null!;
-        public void OuvrirRemerciement() => throw null!;
-        public void ProposerDocumentReception(Balle balle) => throw null!;
-    }
-
-    private static ParametresViewModel Parametres(IDbContextFactory<ObdatixDbContext> f, Dialogues dialogues) =>
+    private static ParametresViewModel Parametres(IDbContextFactory<ObdatixDbContext> f, IDialogService dialogues) =>
         new(new ParametresService(f), new AuthService(f, new LicenseService()), new ImpressionService(new ParametresService(f)),
             new SauvegardeService(f), new RemiseAZeroService(f), dialogues);
 
@@ -71,7 +52,7 @@ public class EcransFinanceTests
     [Fact]
     public async Task Les_comptes_employes_restent_dans_la_limite_de_la_licence()
     {
-        var vm = Parametres(TestDb.Creer(), new Dialogues());
+        var vm = Parametres(TestDb.Creer(), Faux<IDialogService>.Creer().Objet);
         await vm.ChargerAsync();
         vm.NouvelIdentifiant = "sara";
         await vm.AjouterEmployeAsync("123");
@@ -91,13 +72,13 @@ public class EcransFinanceTests
         var f = TestDb.Creer();
         var caisse = new CaisseService(f);
         await caisse.AjouterManuelAsync(SensCaisse.Entree, 100, "Apport");
-        var dialogues = new Dialogues();
-        var vm = Parametres(f, dialogues);
+        var dialogues = Faux<IDialogService>.Creer();
+        var vm = Parametres(f, dialogues.Objet);
 
         await vm.ReinitialiserToutCommand.ExecuteAsync(null);
         Assert.Equal(100, await caisse.GetSoldeAsync());
 
-        dialogues.Confirme = true;
+        dialogues.Reponses["OuvrirConfirmationReinitialisation"] = true;
         await vm.ReinitialiserToutCommand.ExecuteAsync(null);
         Assert.Equal(0, await caisse.GetSoldeAsync());
         Assert.Equal(Lang.Get("Param_ReinitFaite"), vm.Message);
