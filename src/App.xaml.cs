@@ -97,8 +97,8 @@ public partial class App : Application
             Shutdown();
             return;
         }
-        await OuvrirFenetrePrincipaleAsync();
         Get<ISyncService>().DemarrerCycle();
+        await OuvrirFenetrePrincipaleAsync();
     }
 
     /// <summary>Culture des dates et nombres selon la langue choisie (appliquée au démarrage).</summary>
@@ -130,7 +130,9 @@ public partial class App : Application
             ui.SaisieEssaiFaite = true;
             UiSettingsStore.Enregistrer();
         }
-        if (!Get<IEssaiService>().Etat().Termine) return true;
+        // Seul un essai démarré (début enregistré) et non terminé laisse passer.
+        var essai = Get<IEssaiService>().Etat();
+        if (essai.Demarre && !essai.Termine) return true;
         var activation = Get<ActivationViewModel>();
         activation.ConfigurerEssaiExpire();
         return new ActivationWindow { DataContext = activation }.ShowDialog() == true;
