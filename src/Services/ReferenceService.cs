@@ -16,13 +16,12 @@ public class ReferenceService(IDbContextFactory<ObdatixDbContext> fabrique) : IR
         var rouleaux = (await db.Rouleaux.Where(r => r.Statut != StatutRouleau.Retire)
                 .Select(r => new { r.Couleur!.Gamme!.Balle!.ReferenceId, r.LongueurRestante }).ToListAsync())
             .ToLookup(r => r.ReferenceId);
-        return (await db.References.Where(r => r.Actif).OrderBy(r => r.Code).ToListAsync())
-            .Select(r => new ReferenceResume
-            {
-                Id = r.Id, Code = r.Code, Nom = r.Nom, Matiere = r.Matiere, CouleurHex = r.CouleurHex, PhotoPath = r.PhotoPath,
-                MetresRestants = rouleaux[r.Id].Sum(x => x.LongueurRestante),
-                NbRouleaux = rouleaux[r.Id].Count(),
-            }).ToList();
+        return (await GetReferencesAsync()).Select(r => new ReferenceResume
+        {
+            Id = r.Id, Code = r.Code, Nom = r.Nom, Matiere = r.Matiere, CouleurHex = r.CouleurHex, PhotoPath = r.PhotoPath,
+            MetresRestants = rouleaux[r.Id].Sum(x => x.LongueurRestante),
+            NbRouleaux = rouleaux[r.Id].Count(),
+        }).ToList();
     }
 
     public async Task<List<Reference>> GetReferencesAsync()

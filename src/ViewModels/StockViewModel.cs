@@ -9,7 +9,7 @@ namespace Obdatix.App.ViewModels;
 public partial class StockViewModel(IStockService stock, IReferenceService references, IDialogService dialogues)
     : ObservableObject, IRafraichissable
 {
-    private Dictionary<int, ReferenceResume> _resumes = [];
+    private Dictionary<int, Models.Reference> _references = [];
 
     [ObservableProperty] private List<NoeudStockVM> _racines = [];
     [ObservableProperty] private string? _recherche;
@@ -24,7 +24,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
 
     public async Task ChargerAsync()
     {
-        _resumes = (await references.GetReferencesResumeAsync()).ToDictionary(r => r.Id);
+        _references = (await references.GetReferencesAsync()).ToDictionary(r => r.Id);
         ValeurTotale = await stock.GetValeurStockTotaleAsync();
         await RechercherAsync();
     }
@@ -40,8 +40,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
     private NoeudStockVM Noeud(LigneStock l, NoeudStockVM? parent) => new(l, this)
     {
         ReferenceId = l.Type == TypeNoeud.Reference ? l.Id : parent?.ReferenceId,
-        Apercu = _resumes.TryGetValue(l.Id, out var r) && l.Type == TypeNoeud.Reference
-            ? TextureTissu.Pour(TextureTissu.GrainePour(r.Code, r.Nom, r.Matiere, r.CouleurHex, r.PhotoPath)) : null,
+        Apercu = _references.TryGetValue(l.Id, out var r) && l.Type == TypeNoeud.Reference ? TextureTissu.Pour(TextureTissu.GrainePour(r)) : null,
     };
 
     internal async Task<List<NoeudStockVM>> EnfantsAsync(NoeudStockVM n) => (n.Ligne.Type switch

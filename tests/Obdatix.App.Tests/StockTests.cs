@@ -7,17 +7,9 @@ namespace Obdatix.App.Tests;
 
 public class StockTests
 {
-    private sealed class CouleursFactices : ICouleurConnueService
-    {
-        public List<string> Noms { get; } = [];
-        public Task<List<string>> GetNomsAsync() => Task.FromResult(Noms);
-        public Task MemoriserAsync(IEnumerable<string> noms) { Noms.AddRange(noms); return Task.CompletedTask; }
-    }
-
     private readonly IDbContextFactory<ObdatixDbContext> _fabrique = TestDb.Creer();
-    private readonly CouleursFactices _couleurs = new();
     private StockService Stock => new(_fabrique);
-    private ReceptionService Reception => new(_fabrique, _couleurs);
+    private ReceptionService Reception => new(_fabrique, new CouleurConnueService(_fabrique));
 
     private static Rouleau R(string code, double metres) => new() { CodeRouleau = code, LongueurInitiale = metres };
 
@@ -53,7 +45,7 @@ public class StockTests
         var rouleaux = await Stock.GetRouleauxAsync(noir.Id);
         Assert.Equal(["VEL1", "VEL2"], rouleaux.Select(r => r.Code).Order());
         Assert.All(rouleaux, r => Assert.False(r.ADesEnfants));
-        Assert.Equal(["Noir", "Rouge", "Bleu"], _couleurs.Noms);
+        Assert.Equal(["Bleu", "Noir", "Rouge"], await new CouleurConnueService(_fabrique).GetNomsAsync());
         await using var db = await _fabrique.CreateDbContextAsync();
         Assert.Equal(4, db.MouvementsStock.Count(m => m.Type == TypeMouvement.Entree && m.RouleauId != null));
         Assert.All(db.Rouleaux, r => Assert.Equal((r.LongueurInitiale, StatutRouleau.Disponible), (r.LongueurRestante, r.Statut)));
