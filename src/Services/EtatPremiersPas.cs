@@ -6,6 +6,8 @@ public class EtatPremiersPas
     /// <summary>Une étape par CibleChecklist, dans l'ordre de l'énumération.</summary>
     public List<EtapePremiersPas> Etapes { get; init; } = [];
     public bool ToutFait => Etapes.All(e => e.Fait);
+    /// <summary>Part des étapes faites, de 0 à 100.</summary>
+    public double Pourcentage => Etapes.Count == 0 ? 0 : 100.0 * Etapes.Count(e => e.Fait) / Etapes.Count;
 }
 
 /// <summary>Une étape de mise en route.</summary>
