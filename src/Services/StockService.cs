@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Obdatix.App.Data;
 using Obdatix.App.Models;
@@ -17,14 +18,26 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
     private sealed record Noeud(int Id, string? Code, string Libelle);
 
     /// <summary>Un rouleau non retiré, avec ses ancêtres et le prix d'achat de sa référence.</summary>
-    private sealed record Pos(int Id, int CouleurId, int GammeId, int BalleId, int ReferenceId, double Metres, decimal? Prix)
+    private sealed class Pos
     {
+        public int Id { get; init; }
+        public int CouleurId { get; init; }
+        public int GammeId { get; init; }
+        public int BalleId { get; init; }
+        public int ReferenceId { get; init; }
+        public double Metres { get; init; }
+        public decimal? Prix { get; init; }
         public decimal Valeur => (decimal)Metres * (Prix ?? 0);
     }
 
-    private static Task<List<Pos>> PositionsAsync(ObdatixDbContext db) => db.Rouleaux.Where(r => r.Statut != StatutRouleau.Retire)
-        .Select(r => new Pos(r.Id, r.CouleurId, r.Couleur!.GammeId, r.Couleur.Gamme!.BalleId, r.Couleur.Gamme.Balle!.ReferenceId,
-            r.LongueurRestante, r.Couleur.Gamme.Balle.Reference!.PrixAchatMetreIndicatif)).ToListAsync();
+    private static IQueryable<Pos> Positions(ObdatixDbContext db) => db.Rouleaux
+        .Where(r => r.Statut != StatutRouleau.Retire)
+        .Select(r => new Pos
+        {
+            Id = r.Id, CouleurId = r.CouleurId, GammeId = r.Couleur!.GammeId, BalleId = r.Couleur.Gamme!.BalleId,
+            ReferenceId = r.Couleur.Gamme.Balle!.ReferenceId, Metres = r.LongueurRestante,
+            Prix = r.Couleur.Gamme.Balle.Reference!.PrixAchatMetreIndicatif,
+        });
 
     private static int Cle(Pos p, TypeNoeud type) => type switch
     {
@@ -35,21 +48,32 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
         _ => p.Id,
     };
 
+    /// <summary>Les rouleaux situés sous l'élément de ce niveau et de cet id.</summary>
+    private static Expression<Func<Pos, bool>> Portee(TypeNoeud type, int id) => type switch
+    {
+        TypeNoeud.Reference => p => p.ReferenceId == id,
+        TypeNoeud.Balle => p => p.BalleId == id,
+        TypeNoeud.Gamme => p => p.GammeId == id,
+        TypeNoeud.Couleur => p => p.CouleurId == id,
+        _ => p => p.Id == id,
+    };
+
     /// <summary>Les ids des éléments de ce niveau qui ont des enfants.</summary>
     private static async Task<HashSet<int>> ParentsAsync(ObdatixDbContext db, TypeNoeud type) => type switch
     {
         TypeNoeud.Reference => [.. await db.Balles.Select(b => b.ReferenceId).ToListAsync()],
         TypeNoeud.Balle => [.. await db.Gammes.Select(g => g.BalleId).ToListAsync()],
         TypeNoeud.Gamme => [.. await db.Couleurs.Select(c => c.GammeId).ToListAsync()],
-        TypeNoeud.Couleur => [.. (await PositionsAsync(db)).Select(p => p.CouleurId)],
+        TypeNoeud.Couleur => [.. await Positions(db).Select(p => p.CouleurId).ToListAsync()],
         _ => [],
     };
 
-    private async Task<List<LigneStock>> NiveauAsync(TypeNoeud type, Func<ObdatixDbContext, IQueryable<Noeud>> requete)
+    private async Task<List<LigneStock>> NiveauAsync(TypeNoeud type, Func<ObdatixDbContext, IQueryable<Noeud>> requete,
+        Expression<Func<Pos, bool>> portee)
     {
         await using var db = await _fabrique.CreateDbContextAsync();
         var noeuds = await requete(db).ToListAsync();
-        var pos = (await PositionsAsync(db)).ToLookup(p => Cle(p, type));
+        var pos = (await Positions(db).Where(portee).ToListAsync()).ToLookup(p => Cle(p, type));
         var parents = await ParentsAsync(db, type);
         return noeuds.Select(n => new LigneStock
         {
@@ -60,20 +84,24 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
     }
 
     public Task<List<LigneStock>> GetReferencesAsync() => NiveauAsync(TypeNoeud.Reference,
-        db => db.References.Where(r => r.Actif).OrderBy(r => r.Code).Select(r => new Noeud(r.Id, r.Code, r.Nom)));
+        db => db.References.Where(r => r.Actif).OrderBy(r => r.Code).Select(r => new Noeud(r.Id, r.Code, r.Nom)), p => true);
 
     public Task<List<LigneStock>> GetBallesAsync(int referenceId) => NiveauAsync(TypeNoeud.Balle,
-        db => db.Balles.Where(b => b.ReferenceId == referenceId).OrderBy(b => b.DateReception).Select(b => new Noeud(b.Id, b.CodeBalle, b.CodeBalle)));
+        db => db.Balles.Where(b => b.ReferenceId == referenceId).OrderBy(b => b.DateReception).Select(b => new Noeud(b.Id, b.CodeBalle, b.CodeBalle)),
+        Portee(TypeNoeud.Reference, referenceId));
 
     public Task<List<LigneStock>> GetGammesAsync(int balleId) => NiveauAsync(TypeNoeud.Gamme,
-        db => db.Gammes.Where(g => g.BalleId == balleId).OrderBy(g => g.Nom).Select(g => new Noeud(g.Id, null, g.Nom)));
+        db => db.Gammes.Where(g => g.BalleId == balleId).OrderBy(g => g.Nom).Select(g => new Noeud(g.Id, null, g.Nom)),
+        Portee(TypeNoeud.Balle, balleId));
 
     public Task<List<LigneStock>> GetCouleursAsync(int gammeId) => NiveauAsync(TypeNoeud.Couleur,
-        db => db.Couleurs.Where(c => c.GammeId == gammeId).OrderBy(c => c.Nom).Select(c => new Noeud(c.Id, c.Code, c.Nom)));
+        db => db.Couleurs.Where(c => c.GammeId == gammeId).OrderBy(c => c.Nom).Select(c => new Noeud(c.Id, c.Code, c.Nom)),
+        Portee(TypeNoeud.Gamme, gammeId));
 
     public Task<List<LigneStock>> GetRouleauxAsync(int couleurId) => NiveauAsync(TypeNoeud.Rouleau,
         db => db.Rouleaux.Where(r => r.CouleurId == couleurId && r.Statut != StatutRouleau.Retire).OrderBy(r => r.DateEntree)
-            .Select(r => new Noeud(r.Id, r.CodeRouleau, r.CodeRouleau)));
+            .Select(r => new Noeud(r.Id, r.CodeRouleau, r.CodeRouleau)),
+        Portee(TypeNoeud.Couleur, couleurId));
 
     /// <summary>Éléments de tout niveau dont le code ou le nom contient le terme (casse ignorée).</summary>
     public async Task<List<LigneStock>> RechercherAsync(string terme)
@@ -83,15 +111,15 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
         return
         [
             .. await NiveauAsync(TypeNoeud.Reference, db => db.References
-                .Where(r => r.Actif && (r.Code.ToLower().Contains(t) || r.Nom.ToLower().Contains(t))).Select(r => new Noeud(r.Id, r.Code, r.Nom))),
+                .Where(r => r.Actif && (r.Code.ToLower().Contains(t) || r.Nom.ToLower().Contains(t))).Select(r => new Noeud(r.Id, r.Code, r.Nom)), p => true),
             .. await NiveauAsync(TypeNoeud.Balle, db => db.Balles
-                .Where(b => b.CodeBalle.ToLower().Contains(t)).Select(b => new Noeud(b.Id, b.CodeBalle, b.CodeBalle))),
+                .Where(b => b.CodeBalle.ToLower().Contains(t)).Select(b => new Noeud(b.Id, b.CodeBalle, b.CodeBalle)), p => true),
             .. await NiveauAsync(TypeNoeud.Gamme, db => db.Gammes
-                .Where(g => g.Nom.ToLower().Contains(t)).Select(g => new Noeud(g.Id, null, g.Nom))),
+                .Where(g => g.Nom.ToLower().Contains(t)).Select(g => new Noeud(g.Id, null, g.Nom)), p => true),
             .. await NiveauAsync(TypeNoeud.Couleur, db => db.Couleurs
-                .Where(c => c.Nom.ToLower().Contains(t) || c.Code!.ToLower().Contains(t)).Select(c => new Noeud(c.Id, c.Code, c.Nom))),
+                .Where(c => c.Nom.ToLower().Contains(t) || c.Code!.ToLower().Contains(t)).Select(c => new Noeud(c.Id, c.Code, c.Nom)), p => true),
             .. await NiveauAsync(TypeNoeud.Rouleau, db => db.Rouleaux
-                .Where(r => r.Statut != StatutRouleau.Retire && r.CodeRouleau.ToLower().Contains(t)).Select(r => new Noeud(r.Id, r.CodeRouleau, r.CodeRouleau))),
+                .Where(r => r.Statut != StatutRouleau.Retire && r.CodeRouleau.ToLower().Contains(t)).Select(r => new Noeud(r.Id, r.CodeRouleau, r.CodeRouleau)), p => true),
         ];
     }
 
@@ -144,7 +172,7 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
                 Ajouter("Fiche_Emplacement", ro.Emplacement); Ajouter("Fiche_Statut", Lang.Get("Statut_" + ro.Statut));
                 break;
         }
-        var pos = (await PositionsAsync(db)).Where(p => Cle(p, type) == id).ToList();
+        var pos = await Positions(db).Where(Portee(type, id)).ToListAsync();
         Ajouter("Fiche_MetresRestants", pos.Sum(p => p.Metres));
         Ajouter("Fiche_Rouleaux", pos.Count);
         return new FicheDetail { Type = type, Id = id, Titre = titre, PhotoPath = photo, Lignes = lignes };
@@ -268,6 +296,6 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
     public async Task<decimal> GetValeurStockTotaleAsync()
     {
         await using var db = await _fabrique.CreateDbContextAsync();
-        return (await PositionsAsync(db)).Sum(p => p.Valeur);
+        return (await Positions(db).ToListAsync()).Sum(p => p.Valeur);
     }
 }
