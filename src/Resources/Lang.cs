@@ -2,10 +2,10 @@ using Obdatix.App.Services;
 
 namespace Obdatix.App.Resources;
 
-/// <summary>Langue courante de l'interface, lue dans les réglages (appliquée au démarrage).</summary>
+/// <summary>Langue de l'interface, lue une fois dans les réglages : un changement s'applique au prochain démarrage.</summary>
 public static class LangManager
 {
-    public static bool EstArabe => UiSettingsStore.Courant.Langue == "ar";
+    public static bool EstArabe { get; internal set; } = UiSettingsStore.Courant.Langue == "ar";
 }
 
 /// <summary>
@@ -115,11 +115,6 @@ public static class Lang
         ["Lic_Expiree"] = "Cette clé de licence a expiré.",
         ["Lic_Signature"] = "La signature de la clé de licence n'est pas valide.",
         ["Maj_HashInvalide"] = "Le fichier téléchargé est altéré (empreinte SHA-256 différente).",
-        ["Type_Reference"] = "Référence",
-        ["Type_Balle"] = "Balle",
-        ["Type_Gamme"] = "Gamme",
-        ["Type_Couleur"] = "Couleur",
-        ["Type_Rouleau"] = "Rouleau",
         ["Fiche_Code"] = "Code",
         ["Fiche_Nom"] = "Nom",
         ["Fiche_Categorie"] = "Catégorie",
@@ -369,11 +364,6 @@ public static class Lang
         ["Lic_Expiree"] = "انتهت صلاحية مفتاح الترخيص هذا.",
         ["Lic_Signature"] = "توقيع مفتاح الترخيص غير صالح.",
         ["Maj_HashInvalide"] = "الملف الذي تم تنزيله معطوب (بصمة SHA-256 مختلفة).",
-        ["Type_Reference"] = "مرجع",
-        ["Type_Balle"] = "بالة",
-        ["Type_Gamme"] = "تشكيلة",
-        ["Type_Couleur"] = "لون",
-        ["Type_Rouleau"] = "لفة",
         ["Fiche_Code"] = "الرمز",
         ["Fiche_Nom"] = "الاسم",
         ["Fiche_Categorie"] = "الفئة",

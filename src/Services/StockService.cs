@@ -14,8 +14,8 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
     private readonly IDbContextFactory<ObdatixDbContext> _fabrique = fabrique;
     private static readonly CultureInfo Fr = CultureInfo.GetCultureInfo("fr-FR");
 
-    /// <summary>Un élément d'un niveau de l'arbre, avant le calcul de ses mètres.</summary>
-    private sealed record Noeud(int Id, string? Code, string Libelle);
+    /// <summary>Un élément d'un niveau de l'arbre, avant le calcul de ses mètres ; la recherche y joint sa référence.</summary>
+    private sealed record Noeud(int Id, string? Code, string Libelle, int? ReferenceId = null);
 
     /// <summary>Un rouleau non retiré, avec ses ancêtres et le prix d'achat de sa référence.</summary>
     private sealed class Pos
@@ -77,7 +77,7 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
         var parents = await ParentsAsync(db, type);
         return noeuds.Select(n => new LigneStock
         {
-            Type = type, Id = n.Id, Code = n.Code, Libelle = n.Libelle,
+            Type = type, Id = n.Id, Code = n.Code, Libelle = n.Libelle, ReferenceId = n.ReferenceId,
             MetresRestants = pos[n.Id].Sum(p => p.Metres), NbRouleaux = pos[n.Id].Count(),
             Valeur = pos[n.Id].Sum(p => p.Valeur), ADesEnfants = parents.Contains(n.Id),
         }).ToList();
@@ -113,13 +113,13 @@ public class StockService(IDbContextFactory<ObdatixDbContext> fabrique) : IStock
             .. await NiveauAsync(TypeNoeud.Reference, db => db.References
                 .Where(r => r.Actif && (r.Code.ToLower().Contains(t) || r.Nom.ToLower().Contains(t))).Select(r => new Noeud(r.Id, r.Code, r.Nom)), p => true),
             .. await NiveauAsync(TypeNoeud.Balle, db => db.Balles
-                .Where(b => b.CodeBalle.ToLower().Contains(t)).Select(b => new Noeud(b.Id, b.CodeBalle, b.CodeBalle)), p => true),
+                .Where(b => b.CodeBalle.ToLower().Contains(t)).Select(b => new Noeud(b.Id, b.CodeBalle, b.CodeBalle, b.ReferenceId)), p => true),
             .. await NiveauAsync(TypeNoeud.Gamme, db => db.Gammes
-                .Where(g => g.Nom.ToLower().Contains(t)).Select(g => new Noeud(g.Id, null, g.Nom)), p => true),
+                .Where(g => g.Nom.ToLower().Contains(t)).Select(g => new Noeud(g.Id, null, g.Nom, g.Balle!.ReferenceId)), p => true),
             .. await NiveauAsync(TypeNoeud.Couleur, db => db.Couleurs
-                .Where(c => c.Nom.ToLower().Contains(t) || c.Code!.ToLower().Contains(t)).Select(c => new Noeud(c.Id, c.Code, c.Nom)), p => true),
+                .Where(c => c.Nom.ToLower().Contains(t) || c.Code!.ToLower().Contains(t)).Select(c => new Noeud(c.Id, c.Code, c.Nom, c.Gamme!.Balle!.ReferenceId)), p => true),
             .. await NiveauAsync(TypeNoeud.Rouleau, db => db.Rouleaux
-                .Where(r => r.Statut != StatutRouleau.Retire && r.CodeRouleau.ToLower().Contains(t)).Select(r => new Noeud(r.Id, r.CodeRouleau, r.CodeRouleau)), p => true),
+                .Where(r => r.Statut != StatutRouleau.Retire && r.CodeRouleau.ToLower().Contains(t)).Select(r => new Noeud(r.Id, r.CodeRouleau, r.CodeRouleau, r.Couleur!.Gamme!.Balle!.ReferenceId)), p => true),
         ];
     }
 

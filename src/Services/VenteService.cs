@@ -116,7 +116,7 @@ public class VenteService(IDbContextFactory<ObdatixDbContext> fabrique) : IVente
     public async Task RetournerLigneAsync(int ligneVenteId, double quantite, string? motif)
     {
         await using var db = await _fabrique.CreateDbContextAsync();
-        var l = await db.LignesVente.Include(x => x.Vente).Include(x => x.Rouleau).FirstAsync(x => x.Id == ligneVenteId);
+        var l = await db.LignesVente.Include(x => x.Vente!.Paiements).Include(x => x.Rouleau).FirstAsync(x => x.Id == ligneVenteId);
         if (quantite <= 0 || quantite > l.QuantiteNette)
             throw new InvalidOperationException(string.Format(Lang.Get("Retour_QuantiteInvalide"),
                 l.QuantiteNette.ToString("N2", Fr), Lang.Metre));
@@ -139,11 +139,16 @@ public class VenteService(IDbContextFactory<ObdatixDbContext> fabrique) : IVente
         }
 
         var ht = (decimal)quantite * l.PrixMetre;
-        db.MouvementsCaisse.Add(new MouvementCaisse
-        {
-            Sens = SensCaisse.Sortie, Montant = Math.Round(ht + ht * vente.TauxTva / 100, 2),
-            Categorie = CategorieCaisse.RemboursementRetour, VenteId = vente.Id, Libelle = libelle
-        });
+        var valeur = Math.Round(ht + ht * vente.TauxTva / 100, 2);
+        // Le retour réduit d'abord ce que la vente doit encore ; seul le surplus sort de la caisse.
+        var deduit = Math.Min(valeur, Math.Max(0, vente.MontantTTC - vente.MontantPaye));
+        if (deduit > 0) db.PaiementsVente.Add(new PaiementVente { VenteId = vente.Id, Montant = deduit, Note = libelle });
+        if (valeur > deduit)
+            db.MouvementsCaisse.Add(new MouvementCaisse
+            {
+                Sens = SensCaisse.Sortie, Montant = valeur - deduit,
+                Categorie = CategorieCaisse.RemboursementRetour, VenteId = vente.Id, Libelle = libelle
+            });
         await db.SaveChangesAsync();
     }
 }

@@ -39,7 +39,7 @@ public partial class StockViewModel(IStockService stock, IReferenceService refer
 
     private NoeudStockVM Noeud(LigneStock l, NoeudStockVM? parent) => new(l, this)
     {
-        ReferenceId = l.Type == TypeNoeud.Reference ? l.Id : parent?.ReferenceId,
+        ReferenceId = l.Type == TypeNoeud.Reference ? l.Id : l.ReferenceId ?? parent?.ReferenceId,
         Apercu = _references.TryGetValue(l.Id, out var r) && l.Type == TypeNoeud.Reference ? TextureTissu.Pour(TextureTissu.GrainePour(r)) : null,
     };
 

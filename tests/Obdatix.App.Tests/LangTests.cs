@@ -27,11 +27,11 @@ public class LangTests
         {
             foreach (var langue in new[] { "fr", "ar" })
             {
-                UiSettingsStore.Courant.Langue = langue;
+                LangManager.EstArabe = langue == "ar";
                 Assert.Empty(cles.Where(c => Lang.Get(c) == c).Select(c => $"{langue}:{c}"));
                 Assert.DoesNotContain("[Obdatix", TextesLegaux.Cgu() + TextesLegaux.Confidentialite());
             }
         }
-        finally { UiSettingsStore.Courant.Langue = "fr"; }
+        finally { LangManager.EstArabe = false; }
     }
 }

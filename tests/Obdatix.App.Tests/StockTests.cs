@@ -58,7 +58,9 @@ public class StockTests
         await ReceptionnerAsync();
         var trouves = await Stock.RechercherAsync("vel");
         Assert.Equal([TypeNoeud.Reference, TypeNoeud.Rouleau, TypeNoeud.Rouleau, TypeNoeud.Rouleau, TypeNoeud.Rouleau], trouves.Select(t => t.Type));
-        Assert.Equal(TypeNoeud.Gamme, Assert.Single(await Stock.RechercherAsync("FLEUR")).Type);
+        Assert.All(trouves.Skip(1), t => Assert.Equal(trouves[0].Id, t.ReferenceId));
+        var fleurs = Assert.Single(await Stock.RechercherAsync("FLEUR"));
+        Assert.Equal((TypeNoeud.Gamme, trouves[0].Id), (fleurs.Type, fleurs.ReferenceId));
         Assert.Empty(await Stock.RechercherAsync("  "));
     }
 

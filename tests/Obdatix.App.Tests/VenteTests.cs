@@ -164,6 +164,16 @@ public class VenteTests
     }
 
     [Fact]
+    public async Task Retour_a_credit_reduit_d_abord_ce_que_le_client_doit()
+    {
+        var ligneId = (await Credit()).Lignes.First().Id;
+        await _ventes.RetournerLigneAsync(ligneId, 3, null);
+        Assert.Equal((19m, 100m), (Assert.Single(await _creances.GetCreancesAsync()).Reste, await _caisse.GetSoldeAsync()));
+        await _ventes.RetournerLigneAsync(ligneId, 1, null);
+        Assert.Equal((0m, 0m), ((await _creances.GetReleveAsync(_client.Id)).TotalReste, await _caisse.GetSoldeAsync()));
+    }
+
+    [Fact]
     public async Task Refus_de_vente_de_retour_de_caisse_et_de_paiement()
     {
         await Assert.ThrowsAsync<InvalidOperationException>(() => _ventes.EnregistrerVenteAsync(Vente(null, _r1, 1), ModePaiementVente.Credit, 0));
