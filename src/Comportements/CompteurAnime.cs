@@ -56,11 +56,12 @@ public static class CompteurAnime
         // Valeur courante 0 (interne animée), puis tick.
         tb.Text = 0.0.ToString(GetFormat(tb), Fr);
 
-        // A zero target starts no animation, so a count still running from an earlier value is not
-        // replaced and can overwrite the 0.
+        // A zero target starts no animation and stops a count still running, so it cannot
+        // overwrite the 0.
         if (finale == 0.0)
         {
             // Montant nul : pas d'animation, 0 est déjà affiché.
+            tb.BeginAnimation(ValeurAnimeeProperty, null);
             return;
         }
 

@@ -39,9 +39,9 @@ public static class EntreeAnimee
         // État initial avant le chargement : invisible.
         element.Opacity = 0;
 
-        // A handler is added at every change and is never removed, so the animation runs again at
-        // each Loaded, for example after a template is reapplied.
-        element.Loaded += (_, _) =>
+        // The handler replaces the one of an earlier change, and the animation runs again at each
+        // Loaded, for example after a template is reapplied.
+        RoutedEventHandler chargement = (_, _) =>
         {
             // The delay is in seconds: 0.15 delays both animations by 150 ms.
             var delaiMs = TimeSpan.FromSeconds(delai);
@@ -77,6 +77,12 @@ public static class EntreeAnimee
                     });
             }
         };
+        element.Loaded -= (RoutedEventHandler?)element.GetValue(ChargementProperty);
+        element.SetValue(ChargementProperty, chargement);
+        element.Loaded += chargement;
     }
+
+    private static readonly DependencyProperty ChargementProperty =
+        DependencyProperty.RegisterAttached("Chargement", typeof(RoutedEventHandler), typeof(EntreeAnimee));
 
 }

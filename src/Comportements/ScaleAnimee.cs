@@ -80,7 +80,7 @@ public static class ScaleAnimee
         barre.RenderTransform = echelle;
 
         // The ScaleTransform is captured here, so each Loaded replays the growth from 0 to 1.
-        barre.Loaded += (_, _) =>
+        RoutedEventHandler chargement = (_, _) =>
         {
             var animation = new DoubleAnimation
             {
@@ -92,10 +92,17 @@ public static class ScaleAnimee
             };
 
             // If DelaiX and DelaiY are both set, the second one set replaces the other's
-            // transform, and the first handler animates a transform that is no longer shown.
+            // transform and handler.
             echelle.BeginAnimation(
                 axeY ? ScaleTransform.ScaleYProperty : ScaleTransform.ScaleXProperty,
                 animation);
         };
+        // Only the latest handler stays, so a bound delay that changes adds none.
+        barre.Loaded -= (RoutedEventHandler?)barre.GetValue(ChargementProperty);
+        barre.SetValue(ChargementProperty, chargement);
+        barre.Loaded += chargement;
     }
+
+    private static readonly DependencyProperty ChargementProperty =
+        DependencyProperty.RegisterAttached("Chargement", typeof(RoutedEventHandler), typeof(ScaleAnimee));
 }

@@ -219,14 +219,13 @@ public partial class ReferenceEditViewModel : ObservableObject
             // A new photo is copied under a fresh name, so the old file can be deleted without
             // affecting the new one.
             r.PhotoPath = APhoto ? CopierPhoto(PhotoSource!) : null;
-            if (!string.IsNullOrEmpty(ancienneP))
-            {
-                // The old file is deleted before the database update; if that update then fails,
-                // the record still points to the deleted file.
-                try { File.Delete(ancienneP); } catch { /* photo déjà absente */ }
-            }
         }
         await _referenceService.MettreAJourReferenceAsync(r);
+        // The old file is deleted only once the database no longer points to it.
+        if (PhotoSource != ancienneP && !string.IsNullOrEmpty(ancienneP))
+        {
+            try { File.Delete(ancienneP); } catch { /* photo déjà absente */ }
+        }
     }
 
     /// Copie la photo dans le dossier des photos de l'application.
