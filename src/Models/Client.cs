@@ -12,13 +12,13 @@ public class Client
     public DateTime DateCreation { get; set; } = DateTime.Now;
     public ICollection<Vente> Ventes { get; set; } = new List<Vente>();
 
-    /// <summary>V17-B</summary>
+    /// <summary>Crédit en cours du client (calculé, pas stocké).</summary>
     [NotMapped] public decimal CreditEnCours { get; set; }
     /// <summary>
     /// The half-cent threshold ignores rounding leftovers, so 0.004 of credit shows as none.
     /// </summary>
     [NotMapped] public bool ACredit => CreditEnCours > 0.005m;
 
-    /// <summary>P5 : initiales calculées depuis Nom, affichées dans l'avatar.</summary>
+    /// <summary>Initiales calculées depuis Nom, affichées dans l'avatar.</summary>
     [NotMapped] public string Initiales => Avatar.Initiales(Nom);
 }

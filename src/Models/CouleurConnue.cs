@@ -1,7 +1,7 @@
 namespace Obdatix.App.Models;
 
 /// <summary>
-/// v5 : référentiel des noms de couleurs déjà employés, partagé entre toutes
+/// Référentiel des noms de couleurs déjà employés, partagé entre toutes
 /// les gammes/balles de la boutique, afin d'éviter les doublons et faciliter
 /// la réutilisation.
 /// </summary>

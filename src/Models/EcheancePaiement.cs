@@ -1,7 +1,7 @@
 namespace Obdatix.App.Models;
 
 /// <summary>
-/// v7 : une écheance individuelle. Une balle peut en avoir 1 (unique) ou N
+/// Une écheance individuelle. Une balle peut en avoir 1 (unique) ou N
 /// (solde fractionné). Chaque echeance a sa propre date et son propre montant,
 /// son propre statut payé/non-payé.
 /// </summary>

@@ -1,7 +1,7 @@
 namespace Obdatix.App.Models;
 
 /// <summary>
-/// P2 — Un membre du personnel rémunéré par la boutique,
+/// Un membre du personnel rémunéré par la boutique,
 /// avec l'historique de ses versements.
 /// </summary>
 public class Employe

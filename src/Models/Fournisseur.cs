@@ -12,13 +12,13 @@ public class Fournisseur
     public string? Note { get; set; }
     public ICollection<Balle> Balles { get; set; } = new List<Balle>();
 
-    /// <summary>V17-B : dette en cours envers le fournisseur (calculée, pas stockée).</summary>
+    /// <summary>Dette en cours envers le fournisseur (calculée, pas stockée).</summary>
     [NotMapped] public decimal DetteEnCours { get; set; }
     /// <summary>
     /// The half-cent threshold keeps rounding leftovers from showing as debt.
     /// </summary>
     [NotMapped] public bool ADette => DetteEnCours > 0.005m;
 
-    /// <summary>P5 : initiales calculées depuis Nom, affichées dans l'avatar.</summary>
+    /// <summary>Initiales calculées depuis Nom, affichées dans l'avatar.</summary>
     [NotMapped] public string Initiales => Avatar.Initiales(Nom);
 }

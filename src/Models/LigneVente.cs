@@ -19,11 +19,11 @@ public class LigneVente
     public string Designation { get; set; } = string.Empty;
     public double QuantiteMetres { get; set; }
     public decimal PrixMetre { get; set; }
-    /// <summary>V17-D : prix d'achat snapshot au moment de la vente.</summary>
+    /// <summary>Prix d'achat snapshot au moment de la vente.</summary>
     public decimal PrixAchatIndicatifSnapshot { get; set; }
     public decimal MontantLigne { get; set; }
 
-    // v8 : retours
+    // Retours
     public double QuantiteRetournee { get; set; }
     public StatutLigneVente Statut { get; set; }
     public ICollection<Retour> Retours { get; set; } = new List<Retour>();

@@ -1,7 +1,7 @@
 namespace Obdatix.App.Models;
 
 /// <summary>
-/// P2 — Un versement de salaire à un employé :
+/// Un versement de salaire à un employé :
 /// permet de tracer des versements mensuels, partiels, exceptionnels ou manuels.
 /// </summary>
 public class PaiementSalaire

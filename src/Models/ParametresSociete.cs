@@ -19,9 +19,9 @@ public class ParametresSociete
     public string? NIS { get; set; }
     public string? AI { get; set; }
 
-    /// <summary>P1 — Objectif de chiffre d'affaires mensuel affiché sur le tableau de bord, null tant qu'aucun objectif n'est saisi.</summary>
+    /// <summary>Objectif de chiffre d'affaires mensuel affiché sur le tableau de bord, null tant qu'aucun objectif n'est saisi.</summary>
     public decimal? ObjectifCaMensuel { get; set; }
 
-    /// <summary>P2 — Jour du mois où les salaires sont réputés versés, null tant que non activé.</summary>
+    /// <summary>Jour du mois où les salaires sont réputés versés, null tant que non activé.</summary>
     public int? JourPaie { get; set; }
 }

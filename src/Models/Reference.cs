@@ -23,7 +23,7 @@ public class Reference
 
     public string? Matiere { get; set; }
     public string? CouleurHex { get; set; }
-    /// <summary>Seuil cumulé (mètres) des restes physiques pour déclencher une alerte réappro — V17-C.</summary>
+    /// <summary>Seuil cumulé (mètres) des restes physiques pour déclencher une alerte réappro.</summary>
     public double SeuilAlerteMetres { get; set; } = 0;
     public ICollection<Balle> Balles { get; set; } = new List<Balle>();
 }

@@ -1,7 +1,7 @@
 namespace Obdatix.App.Models;
 
 /// <summary>
-/// S1 — Un compte employé authentifié.
+/// Un compte employé authentifié.
 /// </summary>
 public class Utilisateur
 {
@@ -17,9 +17,9 @@ public class Utilisateur
     /// </summary>
     public DateTime DateCreation { get; set; } = DateTime.UtcNow;
 
-    /// <summary>S1 — Version du CGU/Politique de confidentialité accepté, ex. "1.0".</summary>
+    /// <summary>Version du CGU/Politique de confidentialité accepté, ex. "1.0".</summary>
     public string? ConsentementVersion { get; set; }
 
-    /// <summary>S1 — Horodatage UTC de l'acceptation initiale ou du dernier renouvellement de version.</summary>
+    /// <summary>Horodatage UTC de l'acceptation initiale ou du dernier renouvellement de version.</summary>
     public DateTime? ConsentementDateUtc { get; set; }
 }

@@ -43,10 +43,10 @@ public static partial class TextureTissu
             (byte)Math.Clamp(teinte.R * k, 0, 255),
             (byte)Math.Clamp(teinte.G * k, 0, 255),
             (byte)Math.Clamp(teinte.B * k, 0, 255));
-        // Despite the names, "clair" is the base tint, "moyen" is 12% lighter and "fonce" is 15%
-        // darker. The clamp keeps pale tints from overflowing 255.
-        var clair = Ton(1.00);
-        var moyen = Ton(1.12);
+        // "moyen" is the base tint, "clair" is 12% lighter and "fonce" is 15% darker. The clamp
+        // keeps pale tints from overflowing 255.
+        var moyen = Ton(1.00);
+        var clair = Ton(1.12);
         var fonce = Ton(0.85);
 
         // The absolute 8.2 x 3.8 pixel vector, repeated, draws diagonal stripes of three equal
@@ -55,10 +55,10 @@ public static partial class TextureTissu
         // Each pair of stops shares an offset, so the bands have hard edges instead of blends.
         brush.GradientStops = new GradientStopCollection
         {
-            new GradientStop(clair, 0.000),
-            new GradientStop(clair, 0.333),
+            new GradientStop(moyen, 0.000),
             new GradientStop(moyen, 0.333),
-            new GradientStop(moyen, 0.666),
+            new GradientStop(clair, 0.333),
+            new GradientStop(clair, 0.666),
             new GradientStop(fonce, 0.666),
             new GradientStop(fonce, 1.000),
         };

@@ -64,7 +64,7 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
     public bool EstPatron => _auth.EstPatron;
 
     /// <summary>
-    /// Titre aligné sur le rôle (P2-005) : un employé accède à Finance via le bouton
+    /// Titre aligné sur le rôle : un employé accède à Finance via le bouton
     /// « Soldes clients » — le titre unique « Finance/Trésorerie » était incohérent avec
     /// l'entrée visible du menu. Le patron garde le titre Finance.
     /// </summary>
