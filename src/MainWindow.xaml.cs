@@ -14,7 +14,7 @@ namespace Obdatix.App;
 /// </summary>
 public partial class MainWindow : Wpf.Ui.Controls.FluentWindow
 {
-    private Obdatix.App.ViewModels.MainViewModel? _vm;
+    private MainViewModel? _vm;
     private const double LargeurDeployee = 200.0;
     private const double LargeurReduite = 60.0;
 
@@ -31,7 +31,7 @@ public partial class MainWindow : Wpf.Ui.Controls.FluentWindow
         // the sidebar or the palette.
         if (_vm != null)
             _vm.PropertyChanged -= OnVmPropertyChanged;
-        if (e.NewValue is Obdatix.App.ViewModels.MainViewModel vm)
+        if (e.NewValue is MainViewModel vm)
         {
             _vm = vm;
             _vm.PropertyChanged += OnVmPropertyChanged;
@@ -43,9 +43,9 @@ public partial class MainWindow : Wpf.Ui.Controls.FluentWindow
 
     private void OnVmPropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(Obdatix.App.ViewModels.MainViewModel.SidebarReduite) && _vm != null)
+        if (e.PropertyName == nameof(MainViewModel.SidebarReduite) && _vm != null)
             AnimerSidebar(_vm.SidebarReduite);
-        if (e.PropertyName == nameof(Obdatix.App.ViewModels.MainViewModel.PaletteOuverte)
+        if (e.PropertyName == nameof(MainViewModel.PaletteOuverte)
             && _vm?.PaletteOuverte == true)
             Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -57,7 +57,7 @@ public partial class MainWindow : Wpf.Ui.Controls.FluentWindow
     // Clic sur le fond (assombri) : ferme la palette sans exécuter.
     private void OnPaletteFond(object sender, MouseButtonEventArgs e)
     {
-        if (_vm is { } vm) vm.FermerPaletteCommand.Execute(null);
+        _vm?.FermerPaletteCommand.Execute(null);
     }
 
     // Saisie dans le filtre : Entrée = exécuter, ↓/↑ = navigation, Échap = fermer.

@@ -44,7 +44,7 @@ public static class EntreeAnimee
         RoutedEventHandler chargement = (_, _) =>
         {
             // The delay is in seconds: 0.15 delays both animations by 150 ms.
-            var delaiMs = TimeSpan.FromSeconds(delai);
+            var debut = TimeSpan.FromSeconds(delai);
             var easing = new CubicEase { EasingMode = EasingMode.EaseOut };
 
             // Fondu d'apparition.
@@ -53,7 +53,7 @@ public static class EntreeAnimee
                 From = 0,
                 To = 1,
                 Duration = TimeSpan.FromMilliseconds(550),
-                BeginTime = delaiMs,
+                BeginTime = debut,
                 EasingFunction = easing
             };
             element.BeginAnimation(UIElement.OpacityProperty, fondu);
@@ -66,13 +66,13 @@ public static class EntreeAnimee
                 var translation = new TranslateTransform(0, 16);
                 element.RenderTransform = translation;
                 translation.BeginAnimation(
-                    System.Windows.Media.TranslateTransform.YProperty,
+                    TranslateTransform.YProperty,
                     new DoubleAnimation
                     {
                         From = 16,
                         To = 0,
                         Duration = TimeSpan.FromMilliseconds(550),
-                        BeginTime = delaiMs,
+                        BeginTime = debut,
                         EasingFunction = easing
                     });
             }

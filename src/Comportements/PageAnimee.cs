@@ -42,14 +42,14 @@ public static class PageAnimee
         // Runs at every Loaded, so the page animates again each time it is shown.
         element.Loaded += (_, _) =>
         {
-            var dureeMs = TimeSpan.FromMilliseconds(350);
+            var duree = TimeSpan.FromMilliseconds(350);
             var easing = new CubicEase { EasingMode = EasingMode.EaseOut };
 
             element.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation
             {
                 From = 0,
                 To = 1,
-                Duration = dureeMs,
+                Duration = duree,
                 EasingFunction = easing
             });
 
@@ -59,12 +59,12 @@ public static class PageAnimee
                 var translation = new TranslateTransform(0, 10);
                 element.RenderTransform = translation;
                 translation.BeginAnimation(
-                    System.Windows.Media.TranslateTransform.YProperty,
+                    TranslateTransform.YProperty,
                     new DoubleAnimation
                     {
                         From = 10,
                         To = 0,
-                        Duration = dureeMs,
+                        Duration = duree,
                         EasingFunction = easing
                     });
             }

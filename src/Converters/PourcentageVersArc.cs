@@ -44,8 +44,8 @@ public class PourcentageVersArc : IValueConverter
         // The override is parsed with the invariant culture, so "30.5" works and "30,5" is
         // ignored, leaving the default total.
         if (parameter is string s &&
-            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var override_))
-            total = override_;
+            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var surcharge))
+            total = surcharge;
 
         // With the default total, 50 % gives 0.5 × 29.845 ≈ 14.92 dash units.
         double arc = pct / 100.0 * total;

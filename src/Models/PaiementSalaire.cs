@@ -12,7 +12,7 @@ public class PaiementSalaire
     public decimal Montant { get; set; }
     public DateTime Date { get; set; } = DateTime.Now;
     /// <summary>
-    /// Tells monthly, partial, exceptional and manual payments apart.
+    /// Salary payment or advance.
     /// </summary>
     public TypePaiementSalaire Type { get; set; }
     /// <summary>Période couverte (pour un versement mensuel) ; 0/0 pour un versement exceptionnel.</summary>

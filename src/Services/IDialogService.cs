@@ -17,7 +17,7 @@ public interface IDialogService
     Task<List<LigneVenteVM>> OuvrirVenteLotAsync(IReadOnlyCollection<int> rouleauxExclus, int? referencePreselectionnee);
     Task AfficherDocumentAsync(Vente vente);
     /// <summary>
-    /// Returns true when the dialog confirms.
+    /// Returns true when a return was recorded in the dialog.
     /// </summary>
     Task<bool> OuvrirVenteDetailAsync(int venteId);
     Task<bool> OuvrirOnboardingAsync();

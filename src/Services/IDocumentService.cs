@@ -6,7 +6,7 @@ namespace Obdatix.App.Services;
 public interface IDocumentService
 {
     /// <summary>
-    /// Each method returns a string, presumably the path of the generated file.
+    /// Each method returns the path of the generated file.
     /// </summary>
     Task<string> GenererAsync(Vente vente);
     Task<string> GenererReceptionAsync(Balle balle);

@@ -13,5 +13,5 @@ public interface IEssaiCloudClient
     /// <summary>
     /// Sends the requests that are still waiting in the given queue.
     /// </summary>
-    Task FlushEnAttenteAsync(EssaiFileEnvoi @file);
+    Task FlushEnAttenteAsync(EssaiFileEnvoi file);
 }

@@ -17,7 +17,7 @@ public interface ISalaireService
     Task ModifierSalaireAsync(int employeId, decimal salaireMensuel);
 
     /// <summary>
-    /// Toggles the employee between active and inactive.
+    /// Sets the employee active or inactive.
     /// </summary>
     Task DefinirActifAsync(int employeId, bool actif);
     /// <summary>

@@ -124,20 +124,20 @@ public static partial class TextureTissu
         // The same hash seeds both the fallback tint and Random, so one seed always yields the
         // same pixels.
         foreach (var c in g.ToLowerInvariant()) hachage = (hachage ^ c) * 16777619u;
-        var cfg = teinte ?? ParseHex(Pastilles[hachage % (uint)Pastilles.Length])!.Value;
+        var fond = teinte ?? ParseHex(Pastilles[hachage % (uint)Pastilles.Length])!.Value;
         // Masking the sign bit keeps the Random seed non-negative.
         var alea = new Random((int)hachage & 0x7FFFFFFF);
         var pixels = new byte[Largeur * Hauteur * 4];
 
-        void Ajouter(int col, int enc, int delta)
+        void Ajouter(int col, int ligne, int delta)
         {
             // Strokes may run off the edges; pixels outside the image are silently skipped.
-            if (col < 0 || col >= Largeur || enc < 0 || enc >= Hauteur) return;
-            var fin = (enc * Largeur + col) * 4;
+            if (col < 0 || col >= Largeur || ligne < 0 || ligne >= Hauteur) return;
+            var indice = (ligne * Largeur + col) * 4;
             // The alpha byte at index +3 is never changed here, so it stays at 255.
-            pixels[fin] = Borne(pixels[fin] + delta);
-            pixels[fin + 1] = Borne(pixels[fin + 1] + delta);
-            pixels[fin + 2] = Borne(pixels[fin + 2] + delta);
+            pixels[indice] = Borne(pixels[indice] + delta);
+            pixels[indice + 1] = Borne(pixels[indice + 1] + delta);
+            pixels[indice + 2] = Borne(pixels[indice + 2] + delta);
         }
 
         // Une trame nette : des fils parallèles dans les deux sens, un tous les « pas » pixels,
@@ -148,13 +148,13 @@ public static partial class TextureTissu
             // slightly light.
             for (int sens = 0; sens < 2; sens++) // 0 = trame, 1 = chaîne
             {
-                bool enC = sens == 0;
-                for (int f = 0; f < (enC ? Hauteur : Largeur); f += pas)
+                bool horizontal = sens == 0;
+                for (int f = 0; f < (horizontal ? Hauteur : Largeur); f += pas)
                 {
                     // Tone range is (-0.45..0.55) x 34, which is about -15 to +18.
                     int ton = (int)((alea.NextDouble() - 0.45) * 34);
-                    for (int i = 0; i < (enC ? Largeur : Hauteur); i++)
-                        Ajouter(enC ? i : f, enC ? f : i, ton);
+                    for (int i = 0; i < (horizontal ? Largeur : Hauteur); i++)
+                        Ajouter(horizontal ? i : f, horizontal ? f : i, ton);
                 }
             }
         }
@@ -165,24 +165,24 @@ public static partial class TextureTissu
         {
             for (int s = 0; s < nombre; s++)
             {
-                bool enC = alea.Next(2) == 0;
-                int axe = alea.Next(enC ? Hauteur : Largeur);
-                int deb = alea.Next(enC ? Largeur : Hauteur);
+                bool horizontal = alea.Next(2) == 0;
+                int axe = alea.Next(horizontal ? Hauteur : Largeur);
+                int deb = alea.Next(horizontal ? Largeur : Hauteur);
                 // Slubs are 14 to 59 pixels long and may overrun the edge, where they are clipped.
                 int longueur = 14 + alea.Next(46);
                 int ton = (int)((alea.NextDouble() - 0.4) * 56);
                 for (int i = deb; i < deb + longueur; i++)
-                    Ajouter(enC ? i : axe, enC ? axe : i, ton);
+                    Ajouter(horizontal ? i : axe, horizontal ? axe : i, ton);
             }
         }
 
         // Fond uni
-        for (int enc = 0; enc < Hauteur; enc++)
+        for (int ligne = 0; ligne < Hauteur; ligne++)
             for (int col = 0; col < Largeur; col++)
             {
-                int fin = (enc * Largeur + col) * 4;
+                int indice = (ligne * Largeur + col) * 4;
                 // The byte order is B, G, R, A to match PixelFormats.Bgra32.
-                pixels[fin] = cfg.B; pixels[fin + 1] = cfg.G; pixels[fin + 2] = cfg.R; pixels[fin + 3] = 255;
+                pixels[indice] = fond.B; pixels[indice + 1] = fond.G; pixels[indice + 2] = fond.R; pixels[indice + 3] = 255;
             }
 
         switch (matiere)
@@ -191,30 +191,30 @@ public static partial class TextureTissu
                 // Des brins de poil courts et verticaux, plus clairs ou plus sombres, dans tout le tissu.
                 for (int s = 0; s < 6000; s++)
                 {
-                    int col = alea.Next(Largeur), enc = alea.Next(Hauteur);
+                    int col = alea.Next(Largeur), ligne = alea.Next(Hauteur);
                     int longueur = 2 + alea.Next(4);
                     // Each strand gets a signed delta with magnitude up to 13 to 35.
                     int delta = (int)((alea.NextDouble() - 0.5) * 2 * (13 + alea.Next(23)));
-                    for (int i = 0; i < longueur; i++) Ajouter(col, enc + i, delta);
+                    for (int i = 0; i < longueur; i++) Ajouter(col, ligne + i, delta);
                 }
                 // Puis des reflets en biais, clairs pour les premiers et sombres pour les autres :
                 // le chatoiement du poil couché.
                 for (int i = 0; i < 7; i++)
                 {
                     // The first 4 sheens brighten and the last 3 darken.
-                    bool droite = i < 4;
-                    // Starting up to 40 pixels left of the image lets the slant of enc / 3 (up to
+                    bool clair = i < 4;
+                    // Starting up to 40 pixels left of the image lets the slant of ligne / 3 (up to
                     // +42 pixels at the bottom) still cover the left edge.
                     int debut = alea.Next(-40, Largeur);
                     int largeur = 14 + alea.Next(22);
-                    int sens = droite ? 12 + alea.Next(10) : -(10 + alea.Next(10));
-                    for (int enc = 0; enc < Hauteur; enc++)
+                    int ton = clair ? 12 + alea.Next(10) : -(10 + alea.Next(10));
+                    for (int ligne = 0; ligne < Hauteur; ligne++)
                         for (int i2 = 0; i2 < largeur; i2++)
                         {
                             // This is a triangular profile: full strength at the band centre and
                             // zero at its edges.
                             double k = 1 - Math.Abs(i2 - largeur / 2.0) / (largeur / 2.0);
-                            Ajouter(debut + i2 + enc / 3, enc, (int)(sens * k));
+                            Ajouter(debut + i2 + ligne / 3, ligne, (int)(ton * k));
                         }
                 }
                 break;
@@ -236,11 +236,11 @@ public static partial class TextureTissu
                     }
                 }
                 // Lightening every other row by 4 to 8 gives the fine satin lines.
-                for (int enc = 0; enc < Hauteur; enc += 2)
+                for (int ligne = 0; ligne < Hauteur; ligne += 2)
                 {
                     int ton = 4 + alea.Next(5);
                     for (int col = 0; col < Largeur; col++)
-                        Ajouter(col, enc, ton);
+                        Ajouter(col, ligne, ton);
                 }
                 break;
 

@@ -57,7 +57,7 @@ public class FicheReferenceVue
 
     public FicheReferenceVue(FicheReferenceDetail d)
     {
-        D = d;
+        Detail = d;
         Photo = d.PhotoPath is { } ph ? TextureTissu.Pour("photo:" + ph) : null;
         FondRayures = TextureTissu.RayuresPour(d.CouleurHex);
         NbGammesTexte = $"{d.Gammes.Count} {Lang.Get("FicheRef_GammeUnite")}";
@@ -92,7 +92,7 @@ public class FicheReferenceVue
         // The legend index matches the segment index, so entry i uses the same brush as segment
         // i+1. The percentage is rounded, so the shown values need not add up to 100.
         foreach (var (g, i) in d.Gammes.Take(4).Select((g, i) => (g, i)))
-            Legende.Add(new LegendeGammeItem(Brush(i), g.Nom, (Math.Round(g.Part * 100)).ToString("0", Fr) + " %"));
+            Legende.Add(new LegendeGammeItem(Brush(i), g.Nom, Math.Round(g.Part * 100).ToString("0", Fr) + " %"));
 
         foreach (var a in d.Arrivages)
         {
@@ -124,7 +124,7 @@ public class FicheReferenceVue
         Brush Brush(int i)
         {
             // A missing range index gives a transparent brush, which suits fewer than four ranges.
-            if (d.Gammes.Count <= i) return System.Windows.Media.Brushes.Transparent;
+            if (d.Gammes.Count <= i) return Brushes.Transparent;
             // The brush is frozen so it cannot be changed and can be shared with the view. The
             // parse throws if CouleurHex is not a colour string that ColorConverter accepts.
             var b = new SolidColorBrush((Color)ColorConverter.ConvertFromString(d.Gammes[i].CouleurHex));
@@ -137,15 +137,15 @@ public class FicheReferenceVue
             GridUnitType.Star);
     }
 
-    public FicheReferenceDetail D { get; }
+    public FicheReferenceDetail Detail { get; }
 
     public ImageSource? Photo { get; }
     public bool APhoto => Photo is not null;
     public Brush? FondRayures { get; }
 
-    public double StockValeur => D.StockRestant;
-    public double RouleauxValeur => D.Rouleaux;
-    public double ValeurTotaleValeur => (double)D.ValeurTotale;
+    public double StockValeur => Detail.StockRestant;
+    public double RouleauxValeur => Detail.Rouleaux;
+    public double ValeurTotaleValeur => (double)Detail.ValeurTotale;
     public bool AGammes => Gammes.Count > 0;
     public List<GammeVueItem> Gammes { get; } = [];
     public string NbGammesTexte { get; }
@@ -154,17 +154,17 @@ public class FicheReferenceVue
     public GridLength Seg3 { get; }
     public GridLength Seg4 { get; }
     public GridLength SegReste { get; }
-    public Brush SegBrush1 { get; } = System.Windows.Media.Brushes.Transparent;
-    public Brush SegBrush2 { get; } = System.Windows.Media.Brushes.Transparent;
-    public Brush SegBrush3 { get; } = System.Windows.Media.Brushes.Transparent;
-    public Brush SegBrush4 { get; } = System.Windows.Media.Brushes.Transparent;
+    public Brush SegBrush1 { get; } = Brushes.Transparent;
+    public Brush SegBrush2 { get; } = Brushes.Transparent;
+    public Brush SegBrush3 { get; } = Brushes.Transparent;
+    public Brush SegBrush4 { get; } = Brushes.Transparent;
     public List<LegendeGammeItem> Legende { get; } = [];
     public List<ArrivageVueItem> Arrivages { get; } = [];
 
     public bool AArrivages => Arrivages.Count > 0;
-    public bool AMouvements => D.Mouvements.Count > 0;
-    public double Ventes30Valeur => (double)D.Ventes30j;
-    public bool DeltaPositif => D.DeltaPct is >= 0;
+    public bool AMouvements => Detail.Mouvements.Count > 0;
+    public double Ventes30Valeur => Detail.Ventes30j;
+    public bool DeltaPositif => Detail.DeltaPct is >= 0;
     public string DeltaTexte { get; }
     public List<BarreVenteItem> Spark { get; } = [];
 }

@@ -5,9 +5,9 @@ using Obdatix.App.Services;
 namespace Obdatix.App.ViewModels;
 
 /// <summary>
-/// VM de la section Finance : conteneur avec 5 sous-sections (roadmap §4.4) —
+/// VM de la section Finance : conteneur avec 5 sous-sections —
 /// Caisse, Créances, Dettes, Salaires, Bilan.
-/// Pattern onglets : un seul ContentControl côté View affiche la sous-section active.
+/// Pattern onglets : côté View, chaque sous-section est visible selon son drapeau Affiche*.
 /// </summary>
 public partial class FinanceViewModel : ObservableObject, IRafraichissable
 {
@@ -45,7 +45,7 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
         Bilan = bilan;
         _auth = auth;
 
-        // ARCH-013 : employé → vue limitée à Crédits (Créances). La sous-section par défaut
+        // Employé → vue limitée à Crédits (Créances). La sous-section par défaut
         // devient Créances pour ne pas atterrir sur une vue interdite.
         if (_auth.EstEmploye)
         {
@@ -60,7 +60,7 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
     public SalairesViewModel Salaires { get; }
     public BilanViewModel Bilan { get; }
 
-    /// <summary>Reflet de <see cref="IAuthService.EstPatron"/> — la View masque les onglets Caisse/Dettes si false.</summary>
+    /// <summary>Reflet de <see cref="IAuthService.EstPatron"/> — la View masque les onglets Caisse/Dettes/Salaires/Bilan si false.</summary>
     public bool EstPatron => _auth.EstPatron;
 
     /// <summary>
@@ -73,7 +73,7 @@ public partial class FinanceViewModel : ObservableObject, IRafraichissable
         : Resources.Lang.Get("Nav_Finance");
 
     /// <summary>
-    /// FIN-016 — chargement explicite à l'arrivée sur la section (anti re-pop ; même logique que
+    /// Chargement explicite à l'arrivée sur la section (anti re-pop ; même logique que
     /// les onglets). Employé → Créances (seul onglet visible) ; patron → onglet Caisse/Trésorerie.
     /// </summary>
     public async Task ChargerAsync()

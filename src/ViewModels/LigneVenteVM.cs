@@ -21,7 +21,7 @@ public class LigneVenteVM
     /// </summary>
     public decimal MontantLigne => (decimal)QuantiteMetres * PrixMetre;
 
-    // ── Affichages déjà formatés (utilisés par le détail d'une vente historique) ──
+    // ── Affichages déjà formatés (utilisés par la grille de la nouvelle vente) ──
     private static readonly CultureInfo Fr = CultureInfo.GetCultureInfo("fr-FR");
     /// <summary>
     /// Always uses fr-FR whatever the machine culture, so 1234.5 shows as "1 234,50 m" with a space

@@ -83,8 +83,8 @@ public partial class ReceptionBalleViewModel(IStockService stock, IFournisseurSe
             : Lignes.Count == 0 ? Lang.Get("Commun_AucunRouleau")
             : Lignes.Any(l => l.Gamme.Trim() == "" || l.Couleur.Trim() == "" || l.CodeRouleau.Trim() == "" || l.LongueurInitiale <= 0)
                 ? Lang.Get("Reception_LigneIncomplete")
-            : Lignes.GroupBy(l => l.CodeRouleau.Trim()).FirstOrDefault(g => g.Count() > 1) is { } deux
-                ? string.Format(Lang.Get("Reception_CodeEnDouble"), deux.Key)
+            : Lignes.GroupBy(l => l.CodeRouleau.Trim()).FirstOrDefault(g => g.Count() > 1) is { } doublon
+                ? string.Format(Lang.Get("Reception_CodeEnDouble"), doublon.Key)
             : Acompte < 0 || Reste < 0 ? Lang.Get("Reception_AcompteInvalide")
             : Echeances.Sum(e => e.MontantPrevu) != Reste || Echeances.Any(e => e.MontantPrevu <= 0)
                 ? string.Format(CultureInfo.GetCultureInfo("fr-FR"), Lang.Get("Reception_EcheancesIncorrectes"), Reste, Lang.Devise)

@@ -203,7 +203,7 @@ public partial class ReferenceEditViewModel : ObservableObject
         var r = _original!;
         // Kept before any change so the old file can be deleted once a different photo has been
         // set.
-        var ancienneP = r.PhotoPath;
+        var anciennePhoto = r.PhotoPath;
         r.Code = Code.Trim();
         r.Nom = Nom.Trim();
         r.Motif = string.IsNullOrWhiteSpace(Motif) ? null : Motif.Trim();
@@ -214,7 +214,7 @@ public partial class ReferenceEditViewModel : ObservableObject
         r.Matiere = Matiere;
         r.CouleurHex = CouleurHex;
         // Equal paths mean the photo is unchanged; no copy is made and no file is deleted.
-        if (PhotoSource != ancienneP)
+        if (PhotoSource != anciennePhoto)
         {
             // A new photo is copied under a fresh name, so the old file can be deleted without
             // affecting the new one.
@@ -222,9 +222,9 @@ public partial class ReferenceEditViewModel : ObservableObject
         }
         await _referenceService.MettreAJourReferenceAsync(r);
         // The old file is deleted only once the database no longer points to it.
-        if (PhotoSource != ancienneP && !string.IsNullOrEmpty(ancienneP))
+        if (PhotoSource != anciennePhoto && !string.IsNullOrEmpty(anciennePhoto))
         {
-            try { File.Delete(ancienneP); } catch { /* photo déjà absente */ }
+            try { File.Delete(anciennePhoto); } catch { /* photo déjà absente */ }
         }
     }
 

@@ -60,7 +60,7 @@ public partial class SalairesViewModel : ObservableObject
         AEmployes = liste.Count > 0;
         // Only active employees count toward the total due. It always uses fr-FR formatting,
         // whatever the UI culture, so 12345.5 shows as "12 345,50".
-        TotalResteTexte = liste.Where(r => r.Actif).Sum(r => r.RestePayer).ToString("N2", Dz) + " " + Lang.Devise;
+        TotalResteTexte = liste.Where(r => r.Actif).Sum(r => r.RestePayer).ToString("N2", Fr) + " " + Lang.Devise;
     }
 
     [RelayCommand]
@@ -149,5 +149,5 @@ public partial class SalairesViewModel : ObservableObject
         SalaireEdition = value.SalaireMensuel;
     }
 
-    private static readonly CultureInfo Dz = CultureInfo.GetCultureInfo("fr-FR");
+    private static readonly CultureInfo Fr = CultureInfo.GetCultureInfo("fr-FR");
 }

@@ -17,7 +17,7 @@ public partial class VenteDetailViewModel : ObservableObject
     /// Fixed culture so amounts always use French grouping and decimal comma, whatever the
     /// machine's culture is.
     /// </summary>
-    private static readonly System.Globalization.CultureInfo Dz = System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
+    private static readonly System.Globalization.CultureInfo Fr = System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
 
     private readonly IVenteService _venteService;
     private readonly IDialogService _dialogService;
@@ -63,7 +63,7 @@ public partial class VenteDetailViewModel : ObservableObject
         var client = _vente.Client?.Nom ?? Lang.Get("Commun_ClientPassage");
         Entete = $"{libelleType} · {_vente.Date:dd/MM/yyyy HH:mm} · {client}";
         // "N2" gives two decimals with grouping, e.g. 12345.6 becomes "12 345,60".
-        TotalTexte = $"{Lang.Get("Vente_TotalTTC")} : {_vente.MontantTTC.ToString("N2", Dz)} {Lang.Devise}";
+        TotalTexte = $"{Lang.Get("Vente_TotalTTC")} : {_vente.MontantTTC.ToString("N2", Fr)} {Lang.Devise}";
 
         Lignes.Clear();
         foreach (var l in _vente.Lignes)
@@ -85,7 +85,7 @@ public partial class VenteDetailViewModel : ObservableObject
         if (QuantiteRetour <= 0 || QuantiteRetour > LigneSelectionnee.QuantiteNette)
         {
             MessageStatut = string.Format(Lang.Get("Msg_QuantiteRetourInvalide"),
-                LigneSelectionnee.QuantiteNette.ToString("N2", Dz), Lang.Metre);
+                LigneSelectionnee.QuantiteNette.ToString("N2", Fr), Lang.Metre);
             return;
         }
 
@@ -125,7 +125,7 @@ public partial class VenteDetailViewModel : ObservableObject
 /// </summary>
 public class LigneDetailVM
 {
-    private static readonly System.Globalization.CultureInfo Dz = System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
+    private static readonly System.Globalization.CultureInfo Fr = System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
 
     public int Id { get; }
     public string Designation { get; }
@@ -139,15 +139,15 @@ public class LigneDetailVM
     {
         Id = l.Id;
         Designation = l.Designation;
-        QuantiteTexte = $"{l.QuantiteMetres.ToString("N2", Dz)} m";
-        PrixTexte = l.PrixMetre.ToString("N2", Dz);
-        MontantTexte = $"{l.MontantLigne.ToString("N2", Dz)} {Lang.Devise}";
+        QuantiteTexte = $"{l.QuantiteMetres.ToString("N2", Fr)} m";
+        PrixTexte = l.PrixMetre.ToString("N2", Fr);
+        MontantTexte = $"{l.MontantLigne.ToString("N2", Fr)} {Lang.Devise}";
         // Example: 12.50 m sold with 4.00 m already returned leaves 8.50 m that can still be
         // returned.
         QuantiteNette = l.QuantiteMetres - l.QuantiteRetournee;
         // Lines with no return show a dash instead of a zero quantity.
         RetourTexte = l.QuantiteRetournee > 0
-            ? $"{Lang.Get("Vente_Retourne")} {l.QuantiteRetournee.ToString("N2", Dz)} {Lang.Metre}"
+            ? $"{Lang.Get("Vente_Retourne")} {l.QuantiteRetournee.ToString("N2", Fr)} {Lang.Metre}"
             : "—";
     }
 }

@@ -25,7 +25,7 @@ public partial class CompteSetupWindow : Wpf.Ui.Controls.FluentWindow
             // PreviewTextInput sees typing only; pasting bypasses it, hence the separate pasting
             // handler.
             box.PreviewTextInput += BloquerNonAlphaNum;
-            System.Windows.DataObject.AddPastingHandler(box, CollerAlphaNum);
+            DataObject.AddPastingHandler(box, CollerAlphaNum);
         }
     }
 
@@ -39,9 +39,9 @@ public partial class CompteSetupWindow : Wpf.Ui.Controls.FluentWindow
     // Empêche le collage d'une valeur non conforme.
     private static void CollerAlphaNum(object sender, DataObjectPastingEventArgs e)
     {
-        if (e.DataObject.GetDataPresent(System.Windows.DataFormats.UnicodeText))
+        if (e.DataObject.GetDataPresent(DataFormats.UnicodeText))
         {
-            var texte = e.DataObject.GetData(System.Windows.DataFormats.UnicodeText) as string;
+            var texte = e.DataObject.GetData(DataFormats.UnicodeText) as string;
             if (texte != null && Validations.EstAlphaNum(texte)) return;
         }
         // Data that is not Unicode text, or text failing the check, cancels the entire paste;
@@ -68,8 +68,7 @@ public partial class CompteSetupWindow : Wpf.Ui.Controls.FluentWindow
     private void OuvrirConditions(object sender, RoutedEventArgs e)
     {
         // Owner keeps the conditions above this window; ShowDialog blocks until they are closed.
-        var win = new ConditionsWindow { Owner = this };
-        win.ShowDialog();
+        new ConditionsWindow { Owner = this }.ShowDialog();
     }
 
     private void OnTermine(bool cree)

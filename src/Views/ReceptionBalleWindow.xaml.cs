@@ -81,7 +81,7 @@ public partial class ReceptionBalleWindow : FluentWindow
             return;
         }
 
-        if (e.Key == Key.D & ctrl)
+        if (e.Key == Key.D && ctrl)
         {
             // Ctrl+D needs a current row, and without one the key passes through unhandled.
             if (GrilleRouleaux.CurrentItem is not LigneGrilleVM ligneCourante)
@@ -118,8 +118,7 @@ public partial class ReceptionBalleWindow : FluentWindow
             // deferred a second time.
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                var element = colonne.GetCellContent(ligne);
-                if (element is TextBox tb)
+                if (colonne.GetCellContent(ligne) is TextBox tb)
                 {
                     tb.Focus();
                     tb.SelectAll();

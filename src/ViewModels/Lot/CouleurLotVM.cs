@@ -42,7 +42,7 @@ public partial class CouleurLotVM : ObservableObject
         var longueur = sel.Sum(r => r.Longueur);
         // For example, 3 of 10 rolls selected totalling 1234.5 gives "3 / 10 — 1 234,50" followed
         // by the metre label.
-        SousTotalTexte = $"{sel.Count} / {Rouleaux.Count} — {longueur.ToString("N2", Dz)} {Resources.Lang.Metre}";
+        SousTotalTexte = $"{sel.Count} / {Rouleaux.Count} — {longueur.ToString("N2", Fr)} {Resources.Lang.Metre}";
         // ToutSelectionne has no backing field, so its change must be raised by hand after the
         // selection changes.
         OnPropertyChanged(nameof(ToutSelectionne));
@@ -51,5 +51,5 @@ public partial class CouleurLotVM : ObservableObject
     /// <summary>
     /// A fixed culture keeps the number format the same whatever the machine's settings.
     /// </summary>
-    private static readonly CultureInfo Dz = CultureInfo.GetCultureInfo("fr-FR");
+    private static readonly CultureInfo Fr = CultureInfo.GetCultureInfo("fr-FR");
 }

@@ -11,13 +11,13 @@ public partial class RouleauLotVM : ObservableObject
     public double Longueur { get; init; }
     public DateTime DateEntree { get; init; }
 
-    public string LongueurTexte => Longueur.ToString("N2", Dz) + " " + Resources.Lang.Metre;
+    public string LongueurTexte => Longueur.ToString("N2", Fr) + " " + Resources.Lang.Metre;
     /// <summary>
     /// The '/' in this format is the current culture's date separator, not a literal slash.
     /// </summary>
     public string DateTexte => DateEntree.ToString("dd/MM/yyyy");
 
-    private static readonly CultureInfo Dz = CultureInfo.GetCultureInfo("fr-FR");
+    private static readonly CultureInfo Fr = CultureInfo.GetCultureInfo("fr-FR");
 
     [ObservableProperty] private bool _estSelectionne;
 }
